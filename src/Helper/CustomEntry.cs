@@ -1,0 +1,7 @@
+namespace TorroRel.Helper
+{
+    public class CustomEntry : Entry
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace TorroRel.Helper
+{
+    public interface IKeyboardHelper
+    {
+        /// <summary>
+        /// Implementations are platform-specific.
+        /// </summary>
+        void HideKeyboard();
+    }
+}

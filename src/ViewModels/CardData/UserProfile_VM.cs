@@ -1,0 +1,50 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using TorroRel.Data;
+using TorroRel.Services.Interfaces;
+using TorroRel.Views;
+using TorroRel.Views.CardData;
+
+
+namespace TorroRel.ViewModels.CardData;
+public partial class UserProfile_VM : ObservableObject
+{
+	private readonly Card _cardView;
+	private readonly TransactionList _transactionList;
+	private readonly NoCard _noCard;
+	private readonly IDatabase _database;
+
+	[ObservableProperty]
+	View currentView;
+
+	public UserProfile_VM(Card cardView, TransactionList transactionList, NoCard noCard, IRepositoryFactory repoFactory)
+	{
+		_cardView = cardView;
+		_transactionList = transactionList;
+		_noCard = noCard;
+		_database = repoFactory.Database;
+
+		// These handlers attach to static events, so each instance of this view model stays
+		// subscribed for the life of the app.
+		AddCard_VM.CardVerified += () => CurrentView = _cardView;
+		Card_VM.DeletedLastCard += () => CurrentView = _noCard;
+		Card_VM.onFetchDataException += () => CurrentView = _noCard;
+
+
+		// Started without awaiting so construction does not block; CurrentView may therefore be
+		// set off the UI thread.
+		Task.Run(FetchData);
+	}
+
+	[RelayCommand]
+	async Task FetchData()
+	{
+		var card = await _database.GetlistOfCards();
+		// A null or empty card list both lead to the no-card view.
+		if (card == null || card.Count == 0)
+			CurrentView = _noCard;
+		else
+			CurrentView = _cardView;
+	}
+
+}

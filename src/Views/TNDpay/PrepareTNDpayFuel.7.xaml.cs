@@ -1,0 +1,19 @@
+using Microsoft.Maui.Controls;
+using Mopups.Services;
+using TorroRel.ViewModels.TNDpay;
+using TorroRel.Views.General;
+
+namespace TorroRel.Views.TNDpay;
+
+public partial class PrepareTNDpayFuel : ContentView
+{
+    private sealed partial class ej
+    {
+        /// <summary>
+        /// Explicit parameterless constructor; it sets no state of its own.
+        /// </summary>
+        public ej()
+        {
+        }
+    }
+}

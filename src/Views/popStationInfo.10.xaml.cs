@@ -1,0 +1,19 @@
+using CommunityToolkit.Maui.Core.Platform;
+using TorroRel.Services;
+using Mopups.Pages;
+using Mopups.Services;
+
+namespace TorroRel.Views;
+
+public partial class popStationInfo : PopupPage
+{
+    private sealed partial class cr
+    {
+        /// <summary>
+        /// Parameterless constructor that sets no state of its own.
+        /// </summary>
+        public cr()
+        {
+        }
+    }
+}

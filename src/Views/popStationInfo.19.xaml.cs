@@ -1,0 +1,9 @@
+namespace TorroRel.Views
+{
+    public partial class popStationInfo : Mopups.Pages.PopupPage
+    {
+        private sealed partial class cw
+        {
+        }
+    }
+}

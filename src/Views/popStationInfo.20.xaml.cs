@@ -1,0 +1,7 @@
+using Mopups.Pages;
+
+namespace TorroRel.Views;
+
+public partial class popStationInfo : PopupPage
+{
+}

@@ -1,0 +1,18 @@
+using Microsoft.Maui.Controls.Xaml;
+using Mopups.Pages;
+
+namespace TorroRel.Views;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class popStationInfo : PopupPage
+{
+    private sealed partial class co
+    {
+        /// <summary>
+        /// Parameterless and empty, so constructing an instance sets no state.
+        /// </summary>
+        public co()
+        {
+        }
+    }
+}
