@@ -10,6 +10,10 @@ using Sentry.Maui;
 
 using Maui.Tabs;
 
+using Aptabase.Maui;
+using Microsoft.Maui.Controls.Hosting;
+using Sharpnado.Tabs;
+
 using TorroRel.Data;
 using TorroRel.Data.APIs;
 using TorroRel.Data.APIs.Interfaces;
@@ -31,6 +35,29 @@ namespace TorroRel
 {
     public static class MauiProgram
     {
+        public static MauiApp CreateMauiApp()
+        {
+            var builder = MauiApp.CreateBuilder();
+            builder
+                .UseMauiApp<App>()
+                .UseMauiCommunityToolkit()
+                .ConfigureMopups()
+                .UseSentry()
+                .UseSharpnadoTabs(loggerEnable: false)
+                .UseMauiMaps()
+                .UseAptabase("<APTABASE_APP_KEY>")
+                .ConfigureMauiHandlers(handlers =>
+                {
+#if ANDROID
+                    handlers.AddHandler<Controls.CustomMap, CustomMapHandler>();
+#endif
+                })
+                .RegisterServices()
+                .RegisterViews();
+
+            return builder.Build();
+        }
+
         public static MauiAppBuilder RegisterViews(this MauiAppBuilder mauiAppBuilder)
         {
             mauiAppBuilder.Services.AddSingleton<popSelectType>();

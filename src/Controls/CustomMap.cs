@@ -12,11 +12,11 @@ using PermissionStatus = Microsoft.Maui.ApplicationModel.PermissionStatus;
 
 namespace TorroRel.Controls;
 
-public class CustomMap : Map
+public class CustomMap : Microsoft.Maui.Controls.Maps.Map
 {
     public ObservableCollection<CustomPin> customPins { get; set; }
     public List<Location> Positions { get; set; }
-    public List<SiteInformation> stations { get; set; }
+    public List<Models.Sites.SiteInformation> stations { get; set; }
 
     public CustomMap()
     {
@@ -26,6 +26,9 @@ public class CustomMap : Map
         Positions = [];
         stations = [];
         customPins = [];
+#if !ANDROID
+        Platforms.Android.CustomMapHandler.Attach(this);
+#endif
 
         // Opens centred on Germany with a 300 km radius.
         MoveToRegion(MapSpan.FromCenterAndRadius(new Location(51.418863, 10.206107), Distance.FromKilometers(300)));
@@ -33,10 +36,15 @@ public class CustomMap : Map
 
     public async Task<PermissionStatus> CheckAndRequestLocationPermission()
     {
+#if ANDROID
         // Permission requests need a live activity, so this waits until one exists.
         await Platform.WaitForActivityAsync(CancellationToken.None);
 
         PermissionStatus status = await Microsoft.Maui.ApplicationModel.Permissions.CheckStatusAsync<Microsoft.Maui.ApplicationModel.Permissions.LocationWhenInUse>();
+#else
+        // Only Android asks for the permission; elsewhere the platform grants it.
+        PermissionStatus status = PermissionStatus.Granted;
+#endif
 
         if (status == PermissionStatus.Unknown || status == PermissionStatus.Denied)
         {

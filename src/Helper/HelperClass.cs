@@ -386,7 +386,7 @@ namespace TorroRel.Helper
 
                 foreach (var item in plugList)
                 {
-                    string imgSrc = $"https://www.stationfinder.example/Images/Products/plug{item.plugId}.png";
+                    string imgSrc = $"{Data.Const.Icon_Host}/Images/Products/plug{item.plugId}.png";
 
                     if (item.available == 0)
                     {

@@ -1,4 +1,3 @@
-using TorroRel.Daten.Model;
 using TorroRel.ViewModels;
 
 namespace TorroRel.Models

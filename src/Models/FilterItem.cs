@@ -1,6 +1,5 @@
 using Microsoft.Maui.Controls;
 using System.Windows.Input;
-using TorroRel.Daten.Model;
 using TorroRel.Helper;
 using TorroRel.ViewModels;
 

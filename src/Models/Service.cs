@@ -2,7 +2,6 @@ namespace TorroRel.Models
 {
     using Newtonsoft.Json;
     using SQLite;
-    using TorroRel.DbAccess;
 
     /// <summary>
     /// Products, payments and services share BaseService. Each ToString shows name, id and

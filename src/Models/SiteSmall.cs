@@ -48,7 +48,7 @@ namespace TorroRel.Models
         /// <summary>
         /// The logo URL depends only on CompanyID.
         /// </summary>
-        public string LogoPath => $"https://images.fuelcard.example/Images/Companys/{this.CompanyID.ToString()}/logo.png";
+        public string LogoPath => $"{Data.Const.Logo_Host}/Images/Companys/{this.CompanyID.ToString()}/logo.png";
 
         public bool isOpen { get; set; }
 

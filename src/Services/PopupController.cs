@@ -10,6 +10,7 @@ using TorroRel.Helper;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Extensions.DependencyInjection;
 using Mopups.Services;
+using Card = TorroRel.Models.Card;
 
 namespace TorroRel.Services;
 

@@ -419,10 +419,10 @@ namespace TorroRel.Services
             // Files are named by lower-case type plus ID, e.g. type "Service" with ID 5 gives
             // "service5.png" and the dark variant "service5d.png".
             var basePath = Path.Combine(path, $"{type.ToLower()}{id}.png");
-            var baseUrl = $"https://www.stationfinder.example/Images/{type}s/{id}.png";
+            var baseUrl = $"{Const.Icon_Host}/Images/{type}s/{id}.png";
 
             if (type == "plug")
-                baseUrl = $"https://www.stationfinder.example/Images/Products/plug{id}.png";
+                baseUrl = $"{Const.Icon_Host}/Images/Products/plug{id}.png";
 
             // The existence check looks only at the light icon; if the dark download failed
             // earlier, it is not retried while the light file exists.
@@ -579,7 +579,7 @@ namespace TorroRel.Services
 
         public async Task<bool> CheckSiteImage(int siteId)
         {
-            var urlPathSite = $"https://www.stationfinder.example/Images/Stations/{siteId}.png";
+            var urlPathSite = $"{Const.Icon_Host}/Images/Stations/{siteId}.png";
 
             // Each call creates its own client from the factory, and the finally block disposes it
             // after use.

@@ -14,7 +14,7 @@ internal class SystemService : ISystemService
 		{
 			using var client = new HttpClient();
 			client.Timeout = TimeSpan.FromSeconds(5);
-			using HttpResponseMessage result = await client.GetAsync("https://www.google.com");
+			using HttpResponseMessage result = await client.GetAsync(Data.Const.Probe_URL);
 			return result.IsSuccessStatusCode;
 		}
 		catch 

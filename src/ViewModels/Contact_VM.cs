@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using TorroRel.Popups;
 using System.Threading.Tasks;
 using TorroRel.Data;
 using TorroRel.Data.APIs.Interfaces;
@@ -65,9 +64,9 @@ namespace TorroRel.ViewModels
                 }
                 else
                 {
-                    // This call's task is discarded, so the event is tracked and the popup closes
+                    // SendAppFeedback runs as async void, so the event is tracked and the popup closes
                     // without waiting for the send to finish.
-                    _= _customer_API.SendAppFeedback(Sender, Message, "0");
+                    _customer_API.SendAppFeedback(Sender, Message, "0");
                     await _logger.TrackEvent("AppFeedbackSend");
                 }
                 await _popups.PopLastPopup();

@@ -19,7 +19,7 @@ namespace TorroRel.ViewModels
         double _Progress;
         bool _NoInternet;
         private readonly ICustomLogger _logger;
-        private readonly Pages.Home _home;
+        private readonly TorroRel.Home _home;
         private readonly IUpdateChecker _updateChecker;
         private readonly IPopupController _messageService;
 
@@ -88,7 +88,7 @@ namespace TorroRel.ViewModels
         /// Both background tasks are started here as well, so each is started once by this view
         /// model and once by the home view model.
         /// </summary>
-        public Loading_VM(ICustomLogger logger,  Pages.Home home, IUpdateChecker updateChecker, IPopupController messageService, ISiteService _siteService)
+        public Loading_VM(ICustomLogger logger,  TorroRel.Home home, IUpdateChecker updateChecker, IPopupController messageService, ISiteService _siteService)
         {
             _logger = logger;
             _home = home;

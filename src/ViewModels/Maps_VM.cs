@@ -502,7 +502,7 @@ public partial class Maps_VM : ObservableObject
                 return;
             }
             CurrentMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Location(station.Latitude, station.Longitude), CurrentMap.VisibleRegion.Radius));
-            await _messageService.CallSmallSiteInformation(station, UserLocation, NavBarIsVisible);
+            await _messageService.CallSmallSiteInformation(station, UserLocation, NavBarIsVisible, ListOfWaypoints.Any(x => x.Latitude == station.Latitude && x.Longitude == station.Longitude));
 
             try
             {
@@ -622,7 +622,7 @@ public partial class Maps_VM : ObservableObject
                 var TargetLocation = new Location(localTargetLocation.Latitude, localTargetLocation.Longitude);
                 await _logger.TrackEvent("StartRoutingViaTextfield");
 
-                CurrentRoute = await _sites_API.GetRoute(StartLocation, localTargetLocation);
+                CurrentRoute = await _sites_API.GetRoute(StartLocation, localTargetLocation, ListOfWaypoints);
                 if (CurrentRoute != null)
                 {
                     await DrawRoute(CurrentRoute);

@@ -239,7 +239,7 @@ namespace TorroRel.ViewModels
                 }
                 catch (Exception e)
                 {
-                    SelectedStation.LogoPath = "https://cdn.example/Images/Stations/placeholder.jpg";
+                    SelectedStation.LogoPath = $"{Const.CDN_Host}/Images/Stations/placeholder.jpg";
                 }
                 #endregion
 
@@ -779,7 +779,7 @@ namespace TorroRel.ViewModels
                     }
                     else
                     {
-                        station.LogoPath = "https://cdn.example/Images/Stations/placeholder.jpg";
+                        station.LogoPath = $"{Const.CDN_Host}/Images/Stations/placeholder.jpg";
                     }
                 }
 

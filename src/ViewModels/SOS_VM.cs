@@ -71,6 +71,7 @@ public partial class SOS_VM : ObservableObject
     {
         try
         {
+#if ANDROID
             PermissionStatus status = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
 
             // The permission request runs only when the status is not Unknown; the request must
@@ -82,6 +83,10 @@ public partial class SOS_VM : ObservableObject
                     status = await Permissions.RequestAsync<Permissions.LocationWhenInUse>();
                 });
             }
+#else
+            // Only Android asks for the permission; elsewhere the platform grants it.
+            PermissionStatus status = PermissionStatus.Granted;
+#endif
 
             // Any status other than Denied still tries the last known location, which may be null.
             if (status == PermissionStatus.Denied)

@@ -147,7 +147,7 @@ namespace TorroRel.ViewModels
             if (Evse != null)
             {
                 int favorit = UserSettings.FavoriteProduct.ID;
-                PlugImageSource = $"https://www.stationimages.example/Images/Products/plug{favorit}.jpg";
+                PlugImageSource = $"{Const.PlugImage_Host}/Images/Products/plug{favorit}.jpg";
 
                 // These counts include only charge points that offer at least one plug matching
                 // the favourite product ID. For example, with 3 matching points of which 1 is
@@ -166,7 +166,7 @@ namespace TorroRel.ViewModels
                 // When no matching point is free, the image switches to the "d" variant of the
                 // same plug picture.
                 if (countPlugsAvailable == 0)
-                    PlugImageSource = $"https://www.stationimages.example/Images/Products/plug{favorit}d.jpg";
+                    PlugImageSource = $"{Const.PlugImage_Host}/Images/Products/plug{favorit}d.jpg";
             }
         }
 

@@ -490,7 +490,7 @@ public partial class popStationInfo_VM : ObservableObject
 	/// </summary>
 	async void FetchImage()
 	{
-		var location = $"https://www.fuelinfo.example/Images/Stations/{Station.StationID}.png";
+		var location = $"{Const.StationImage_Host}/Images/Stations/{Station.StationID}.png";
 
 		HttpClient client = new HttpClient();
 

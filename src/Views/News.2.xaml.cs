@@ -5,16 +5,8 @@ using TorroRel.Models;
 
 namespace TorroRel.Views;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class News : ContentView
 {
-	public News()
-	{
-		InitializeComponent();
-        // Points bindings in the view's XAML at this instance so they can reach LoadDataTemplate.
-        // Each cell still binds to its own entry.
-        BindingContext = this;
-	}
     /// <summary>
     /// Every read of this property builds a new DataTemplate, and its factory runs once per cell,
     /// so each cell gets its own views and tap recognizer.

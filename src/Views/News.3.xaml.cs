@@ -20,7 +20,7 @@ public partial class News : ContentView
       /// Builds in code the cell template for one news item: header, image area, text, target and
       /// station button.
       /// </summary>
-      DataTemplate LoadDataTemplate()
+      DataTemplate LoadNewsItemTemplate()
       {
         // The factory runs once for each cell it builds, so every item gets its own set of views
         // and bindings.

@@ -1,11 +1,9 @@
 using AsyncAwaitBestPractices;
 using TorroRel.Models;
-using TorroRel.DB;
 using Microsoft.VisualBasic;
 using Microsoft.Extensions.Logging;
 using SkiaSharp;
 using Sentry;
-using TorroRel.Controllers;
 using Microsoft.Maui.Animations;
 
 namespace TorroRel.Views;

@@ -10,7 +10,6 @@ using TorroRel.ViewModels;
 
 namespace TorroRel.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StationList : PopupPage
 {
         /// <summary>

@@ -12,10 +12,18 @@ public partial class StationList : PopupPage
     /// <summary>
     /// Popup page; bindings resolve against StationList_VM, created fresh for each page instance.
     /// </summary>
-    public StationList()
+    private readonly StationList_VM _vm;
+
+    public StationList(StationList_VM vm)
     {
         // Set before InitializeComponent so bindings attach to the view model on first load.
-        BindingContext = new StationList_VM();
+        BindingContext = _vm = vm;
         InitializeComponent();
+        sitesCollectionView.ItemTemplate = new DataTemplate(BuildStationItem);
     }
+
+    /// <summary>
+    /// Lists the given sites; their distances to the user were already set by the map.
+    /// </summary>
+    public Task Setup(List<Models.Sites.SiteInformation> sites, Microsoft.Maui.Devices.Sensors.Location location) => _vm.Setup(sites);
 }

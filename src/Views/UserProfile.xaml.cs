@@ -1,7 +1,6 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 
-using TorroRel.ViewModels.Cards;
 using TorroRel.ViewModels.CardData;
 using Microsoft.Maui.Controls.Shapes;
 

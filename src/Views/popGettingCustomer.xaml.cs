@@ -6,12 +6,8 @@ using Microsoft.Maui.Layouts;
 
 using CommunityToolkit.Maui.Alerts;
 
-using Plugin.Maui.AppRating;
 using System.Security.Permissions;
-using CommunityToolkit.Maui.Markup;
 
-using static CommunityToolkit.Maui.Markup.GridRowsColumns;
-using static CommunityToolkit.Maui.Markup.Font;
 
 namespace TorroRel.Views;
 [XamlCompilation(XamlCompilationOptions.Compile)]

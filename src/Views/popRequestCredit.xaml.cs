@@ -4,7 +4,6 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Compatibility;
 using Microsoft.Maui.Controls.Xaml;
-using TorroRel.ViewModels.Cards;
 using TorroRel.ViewModels.CardData;
 using Mopups.Animations;
 using Mopups.Enums;

@@ -4,7 +4,6 @@ namespace TorroRel.Views;
 
 using Mopups.Pages;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class popStationInfo : PopupPage
 {
     private sealed partial class ct

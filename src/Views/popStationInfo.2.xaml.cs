@@ -10,11 +10,6 @@ namespace TorroRel.Views;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class popStationInfo : PopupPage
 {
-    public popStationInfo()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// async void is required by the Clicked event signature; any exception from PopAsync is raised
     /// on the UI thread, not returned.

@@ -3,7 +3,6 @@ using Mopups.Pages;
 
 namespace TorroRel.Views;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class popStationInfo : PopupPage
 {
     private sealed partial class co

@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 
 namespace TorroRel.Views;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class popStationInfo : PopupPage
 {
 	private sealed partial class cq

@@ -9,50 +9,14 @@ using SkiaSharp.Views.Maui;
 using SkiaSharp.Views.Maui.Controls;
 using TorroRel.Controls;
 using TorroRel.Helper;
-using TorroRel.Pages;
 using TorroRel.ViewModels;
 
 namespace TorroRel.Views;
 
 public partial class popStationInfoSmall : Mopups.Pages.PopupPage
 {
-    /// <summary>
-    /// Only field linking the page to its state; NoConnectionServiceImplementation writes
-    /// NoConnection through it, so it stays internal, not private.
-    /// </summary>
-    internal popStationInfoSmall_VM vm;
-
     ProductTemplateSelector productTemplateSelector;
     Grid priceGrid;
-
-    public popStationInfoSmall()
-    {
-        InitializeComponent();
-        // The view model must exist before BindingContext is set, because every binding built in
-        // InitializeComponent resolves against it.
-        vm = new popStationInfoSmall_VM();
-        this.BindingContext = vm;
-    }
-
-    public int CheckWaypointOccurrences()
-    {
-        return vm.CheckWaypointOccurrences();
-    }
-
-    protected override void OnDisappearing()
-    {
-        vm.OnDisappearing();
-        base.OnDisappearing();
-    }
-
-
-
-    private async void closePopupBtn(object sender, EventArgs e)
-    {
-        // Closes every open popup, not just this one, and animates only when the popup list is
-        // empty.
-        await MopupService.Instance.PopAllAsync(MopupService.Instance.AllPopupPages.Count == 0);
-    }
 
     /// <summary>
     /// Builds the layout in code. When NoConnection is true, a trigger swaps the whole border
@@ -358,6 +322,43 @@ public partial class popStationInfoSmall : Mopups.Pages.PopupPage
     }
 
     /// <summary>
+    /// Price views for FillPriceField, bound to the view model: no favourite chosen, a favourite
+    /// without a price, the favourite's price, and the plug status in e-mobility mode.
+    /// </summary>
+    private static object LoadNoFavoritTemplate()
+    {
+        return new Label { Text = "Kein Favorit", FontSize = 14, HorizontalOptions = LayoutOptions.Center };
+    }
+
+    private static object LoadFuelNoPriceTemplate()
+    {
+        var name = new Label { FontSize = 14, HorizontalOptions = LayoutOptions.Center };
+        name.SetBinding(Label.TextProperty, "FavouritFuelName");
+        return new VerticalStackLayout { Children = { name, new Label { Text = "kein Preis", FontSize = 14, HorizontalOptions = LayoutOptions.Center } } };
+    }
+
+    private static object LoadFuelsTemplate()
+    {
+        var name = new Label { FontSize = 14, HorizontalOptions = LayoutOptions.Center };
+        name.SetBinding(Label.TextProperty, "FavouritFuelName");
+        var price = new Span { FontFamily = "LatoBold", FontSize = 20 };
+        price.SetBinding(Span.TextProperty, new Binding("FavouritProductPrice", converter: new PriceConverter()));
+        var tenth = new Span { FontSize = 12 };
+        tenth.SetBinding(Span.TextProperty, new Binding("FavouritProductPrice", converter: new PriceConverterTenth()));
+        var priceLabel = new Label { HorizontalOptions = LayoutOptions.Center, FormattedText = new FormattedString { Spans = { price, tenth, new Span { Text = " €" } } } };
+        return new VerticalStackLayout { Children = { name, priceLabel } };
+    }
+
+    private static object LoadPlugTemplate()
+    {
+        var plug = new Image { HeightRequest = 30 };
+        plug.SetBinding(Image.SourceProperty, "PlugImageSource");
+        var status = new Label { FontSize = 14, HorizontalOptions = LayoutOptions.Center };
+        status.SetBinding(Label.TextProperty, "EvseStatus");
+        return new VerticalStackLayout { Children = { plug, status } };
+    }
+
+    /// <summary>
     /// Each call returns new spans, because one FormattedString can't be shared by two labels.
     /// Example: Zip "10115" and City "Berlin" show as "10115 Berlin".
     /// </summary>
@@ -505,28 +506,3 @@ public class SkiaSvgImage : SKCanvasView
     }
 }
 
-public class NoConnectionServiceImplementation : INoConnectionService
-{
-    public void NoConnection()
-    {
-        // Pages are matched by type name, so renaming a page class silently turns off its branch.
-        if (Application.Current.MainPage.GetType().Name == "StationInfosPage")
-        {
-            if (popStationInfoSmall.Current?.vm != null)
-            {
-                popStationInfoSmall.Current.vm.NoConnection = true;
-            }
-        }
-        if (Application.Current.MainPage.GetType().Name == "StationDetailsPage")
-        {
-            StationDetailsPage stationDetailsPage = (StationDetailsPage)Application.Current.MainPage;
-            if (stationDetailsPage.Services != null)
-            {
-                Debug.WriteLine("normal");
-
-                // Clearing fuelpoints is the only no-connection signal this page gets.
-                stationDetailsPage.Services.fuelpoints = null;
-            }
-        }
-    }
-}

@@ -3,7 +3,6 @@ using Mopups.PreBuilt;
 using TorroRel.Models;
 using TorroRel.Models.Sites;
 using TorroRel.ViewModels;
-using TorroRel.ViewModels.Tabs;
 
 namespace TorroRel.Views;
 

@@ -10,7 +10,7 @@ internal class Google_API : IGoogle_API
     {
         // Requests German-language results biased to a 500 km radius around the given coordinates.
         // The query is escaped so that spaces and '&' survive.
-        var APIString = "https://maps.googleapis.com/maps/api/place/autocomplete/json?input=" +
+        var APIString = Const.Places_API + "?input=" +
                         Uri.EscapeDataString(query ?? "") +
                         "&key=YOUR_GOOGLE_API_KEY&language=de-DE&location=51.470270%2C10.673153&radius=500000";
         var result = new List<string>();

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Text.Json;
 using TorroRel.Models;
-using TorroRel.Enums;
 using TorroRel.Services.Interfaces;
 using TorroRel.Data.APIs.Interfaces;
 using TorroRel.Models.Transactions;
@@ -213,7 +212,7 @@ namespace TorroRel.Data.APIs
             }
         }
 
-        public async Task<(bool Success, string Result)> StartTNDpayPower(int cardId, string evseId)
+        public async Task<(bool, string)> StartTNDpayPower(int cardId, string evseId)
         {
             var apiUrl = $"{APIstring}/OCHPdirect/StartChargingProcess?cardid={cardId}&evseId={evseId}";
 

@@ -10,10 +10,8 @@ using System.Threading.Tasks;
 using TorroRel.Data.APIs.Interfaces;
 using TorroRel.Helper;
 using TorroRel.Models;
-using TorroRel.Models.ApiResponses.GasStation;
 using TorroRel.Models.ApiResponses.Routing;
 using TorroRel.Models.ApiResponses.Sites;
-using TorroRel.Models.CustomerInfo;
 using TorroRel.Models.Sites;
 using TorroRel.Services.Interfaces;
 

@@ -112,7 +112,7 @@ namespace TorroRel.Models.Sites
         /// <summary>
         /// The logo URL depends only on CompanyID.
         /// </summary>
-        public string LogoPath => $"https://images.fuelcard.example/Images/Companys/{CompanyID}/logo.png";
+        public string LogoPath => $"{Data.Const.Logo_Host}/Images/Companys/{CompanyID}/logo.png";
 
         [Ignore]
         public List<ChargePoint>? ChargePoints { get; set; } = new List<ChargePoint>();

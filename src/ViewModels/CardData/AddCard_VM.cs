@@ -6,7 +6,6 @@ using TorroRel.Models;
 using System.Net.Http;
 using TorroRel.Services.Interfaces;
 using TorroRel.Data;
-using TorroRel.Services.Popups;
 using Microsoft.Maui.Networking;
 using TorroRel.Data.APIs.Interfaces;
 using TorroRel.Services;
@@ -123,7 +122,7 @@ public partial class AddCard_VM : ObservableObject
                 // selected.
                 if (card.ID == 0)
                 {
-                    _ = Messages.UnknownError();
+                    Messages.UnknownError();
                     return;
                 }
                 // A card already stored is not written again, but it is still selected.

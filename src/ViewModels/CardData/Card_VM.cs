@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
-using TorroRel.Dialogs;
 using TorroRel.Models;
 using TorroRel.Services;
 using TorroRel.ViewModels;

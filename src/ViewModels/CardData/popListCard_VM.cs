@@ -1,66 +1,66 @@
+using System;
 using System.Collections.ObjectModel;
-using System.Text.Json;
+using System.Threading.Tasks;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using TorroRel.Data;
+using TorroRel.Data.APIs.Interfaces;
 using TorroRel.Models;
-using TorroRel.Services.Driver;
+using TorroRel.Services.Interfaces;
 
-namespace TorroRel.ViewModels.CardData;
-
-public partial class popListCard_VM : PopupPageVM_Base
+namespace TorroRel.ViewModels.CardData
 {
-    #region attributes & const
-
-    /// <summary>
-    /// Interface for REST services.
-    /// </summary>
-    private readonly IRestService _restService;
-
-    private readonly IPreferencesService _preferencesService;
-    #endregion attributes & const
-
-    #region properties
-    [ObservableProperty]
-    public ObservableCollection<Card> _listOfCards;
-    #endregion properties
-
-    #region constructor & destructor    
-    
-    public popListCard_VM(IRestService restService, IPreferencesService preferencesService)
+    public partial class popListCard_VM : ObservableObject
     {
-        this._restService = restService;
-        this._preferencesService = preferencesService;
+        private readonly IDatabase _database;
+        private readonly IPopupController _messageService;
 
-        // Trigger loading of data or setup commands
-        Task.Run(async () => await LoadAsync());
-    }
+        [ObservableProperty]
+        private ObservableCollection<Card> listOfCards;
 
-    private async Task LoadAsync()
-    {
-        try
+        public static Action<int> onCardSelected;
+
+        public popListCard_VM(IRepositoryFactory repositoryFactory, IPopupController messageService)
         {
-            // Replacing the whole collection raises a property change, so the bound list
-            // refreshes.
-            this.ListOfCards = new ObservableCollection<Card>(_preferencesService.GetCardsList());
+            _database = repositoryFactory.Database;
+            _messageService = messageService;
+            // Loading starts in the background without being awaited; ListOfCards stays null until
+            // it completes, and a thrown error is not observed.
+            _ = Task.Run(FetchData);
         }
-        catch (Exception ex)
+
+        [RelayCommand]
+        private async Task Cancel()
         {
-            Sentry.SentrySdk.CaptureException(ex);
-            // The message is shown to the user; the full exception goes only to Sentry.
-            await Toast.Make("Fehler beim Laden der Daten: " + ex.Message, CommunityToolkit.Maui.Core.ToastDuration.Long).Show();
+            await _messageService.PopLastPopup();
+        }
+
+        [RelayCommand]
+        private async Task Select(object obj)
+        {
+            // The popup is closed before the selection is passed on, so the handler runs with this
+            // list already gone.
+            await _messageService.PopLastPopup();
+            var selectedCard = obj as Card;
+
+            // Assumes the tapped item is a Card; any other object makes selectedCard null here.
+            onCardSelected?.Invoke(selectedCard.ID);
+        }
+
+        private async Task FetchData()
+        {
+            var data = new ObservableCollection<Card>();
+
+            var cards = await _database.GetlistOfCards();
+
+            foreach (var item in cards)
+            {
+                data.Add(item);
+            }
+
+            // The collection is filled first and then assigned in one step, so bindings see one
+            // change instead of one per card.
+            ListOfCards = data;
         }
     }
-    #endregion constructor & destructor
-
-    #region commands
-
-    [RelayCommand]
-    private async Task Select(object card)
-    {
-        // A null card still closes the popup, passing null, so callers must handle no choice.
-        if (card is not null)
-            CloseCommand.Execute(card);
-        else CloseCommand.Execute(null);
-    }
-
-    #endregion commands
-
 }

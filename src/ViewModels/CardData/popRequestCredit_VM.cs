@@ -6,7 +6,6 @@ using TorroRel.Data;
 using TorroRel.Data.APIs.Interfaces;
 using TorroRel.Models;
 using static TorroRel.Helper.Messages;
-using static TorroRel.Helper.Versioning;
 
 namespace TorroRel.ViewModels.CardData
 {

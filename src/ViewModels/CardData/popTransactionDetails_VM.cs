@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using TorroRel.Data.APIs.Interfaces;
 using TorroRel.Models;
 using TorroRel.Services.Interfaces;
-using static TorroRel.Models.Enum;
 
 namespace TorroRel.ViewModels.CardData;
 

@@ -6,7 +6,6 @@ using Microsoft.Maui.Controls.Xaml;
 
 namespace TorroRel.Views.TNDpay
 {
-	[global::Microsoft.Maui.Controls.Xaml.XamlFilePathAttribute("Views\\TNDpay\\PrepareTNDpayPower.xaml")]
 	[global::Microsoft.Maui.Controls.Xaml.XamlCompilationAttribute(global::Microsoft.Maui.Controls.Xaml.XamlCompilationOptions.Compile)]
 	public partial class PrepareTNDpayPower : global::Microsoft.Maui.Controls.ContentView
 	{

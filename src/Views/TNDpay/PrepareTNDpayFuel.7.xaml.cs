@@ -1,7 +1,6 @@
 using Microsoft.Maui.Controls;
 using Mopups.Services;
 using TorroRel.ViewModels.TNDpay;
-using TorroRel.Views.General;
 
 namespace TorroRel.Views.TNDpay;
 

@@ -15,6 +15,10 @@ public partial class PrepareTNDpayFuel : ContentView
 	{
         InitializeComponent();
 
+        var selector = (SelectProductTemplateSelector)Resources["SelectProductTemplateSelector"];
+        selector.SelectableFuel = new DataTemplate(CreateFuelList);
+        selector.IndoorNoTransaction = selector.IndoorWithTransaction = new DataTemplate(new ek().LoadDataTemplate);
+
         // Runs on a worker thread so the one-second pause before the pump frame appears does not
         // block construction.
         Task.Run(AddPumpView);
@@ -28,6 +32,17 @@ public partial class PrepareTNDpayFuel : ContentView
 
         Pay_VM.onFieldEdited += EditField;
         Pay_VM.onMissingContent += ShowMissingContentFrame;
+    }
+
+    /// <summary>
+    /// The fuels of the selected pump, one tile each.
+    /// </summary>
+    private View CreateFuelList()
+    {
+        var fuels = new FlexLayout { Wrap = FlexWrap.Wrap, JustifyContent = FlexJustify.Center };
+        fuels.SetBinding(BindableLayout.ItemsSourceProperty, nameof(Pay_VM.ListOfFuels));
+        BindableLayout.SetItemTemplate(fuels, new DataTemplate(CreateFuelTile));
+        return fuels;
     }
 
     private void StackMain_ChildAdded(object? sender, ElementEventArgs e)

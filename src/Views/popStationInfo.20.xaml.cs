@@ -1,7 +1,0 @@
-using Mopups.Pages;
-
-namespace TorroRel.Views;
-
-public partial class popStationInfo : PopupPage
-{
-}
