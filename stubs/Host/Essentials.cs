@@ -191,7 +191,7 @@ sealed class HostOpener : ILauncher, IBrowser, IPhoneDialer, IEmail, IShare
         Say($"[mail] to {string.Join(", ", message?.To ?? new())}: {message?.Subject} | {message?.Body}");
 
     public Task RequestAsync(ShareTextRequest request) =>
-        Say($"[share] {request.Title} {request.Subject} {request.Text} {request.Uri}".Replace("  ", " ").TrimEnd());
+        Say("[share] " + string.Join(" | ", new[] { request.Title, request.Subject, request.Text, request.Uri }.Where(p => !string.IsNullOrEmpty(p))));
     public Task RequestAsync(ShareFileRequest request) => Say("[share] file " + request.File?.FullPath);
     public Task RequestAsync(ShareMultipleFilesRequest request) =>
         Say("[share] files " + string.Join(", ", request.Files?.Select(f => f.FullPath) ?? []));

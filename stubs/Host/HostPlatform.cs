@@ -28,6 +28,7 @@ public static class HostPlatform
     /// <summary>Everything the platform "showed": [open], [dial], [mail], [share], [toast], [error] lines.</summary>
     public static ConcurrentQueue<string> Log { get; } = new();
     public static event Action<string>? Said;
+    static readonly HostDispatcher Dispatcher = new(Ui);
 
     public static void Install(HostOptions options)
     {
@@ -43,8 +44,7 @@ public static class HostPlatform
         TorroRel.Data.Const.Icon_Host = TorroRel.Data.Const.StationImage_Host = TorroRel.Data.Const.Logo_Host =
             TorroRel.Data.Const.PlugImage_Host = TorroRel.Data.Const.CDN_Host = origin;
 
-        var dispatcher = new HostDispatcher(Ui);
-        DispatcherProvider.SetCurrent(dispatcher);
+        DispatcherProvider.SetCurrent(Dispatcher);
         CallInternal(typeof(MainThread), "SetCustomImplementation",
             (Func<bool>)(() => Ui.IsUiThread), (Action<Action>)Ui.Post);
 
@@ -67,9 +67,10 @@ public static class HostPlatform
     }
 
     /// <summary>
-    /// What the platform does after CreateMauiApp: app-scoped MauiContext on the Application
+    /// Call Install first, then MauiProgram.CreateMauiApp() (on Ui, as a phone builds it on its main
+    /// thread), then this. It does what the platform does after CreateMauiApp: app-scoped MauiContext on the Application
     /// (animations and dispatcher are found through it), a window scope, CreateWindow, then the
-    /// window's Created/Activated lifecycle. The window's page gets its Appearing.
+    /// window's start-up lifecycle. The window's page gets its Appearing.
     /// </summary>
     public static Window OpenWindow(MauiApp mauiApp) => Ui.Invoke(() =>
     {
@@ -86,6 +87,7 @@ public static class HostPlatform
             init.Initialize(scope.ServiceProvider);
         var window = (Window)((IApplication)app).CreateWindow(new ActivationState(windowContext));
         ((IWindow)window).Created();
+        ((IWindow)window).Resumed();
         ((IWindow)window).Activated();
         return window;
     });

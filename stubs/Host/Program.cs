@@ -5,7 +5,7 @@
 using System.Globalization;
 using TorroRel.Host;
 
-var options = new HostOptions { DataDirectory = Path.Combine(Environment.CurrentDirectory, ".host-data") };
+var options = new HostOptions();
 for (int i = 0; i < args.Length; i++)
 {
     string Next() => i + 1 < args.Length ? args[++i] : throw new ArgumentException($"{args[i]} needs a value");
