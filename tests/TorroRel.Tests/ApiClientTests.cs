@@ -121,6 +121,7 @@ public class ApiClientTests(AppFixture app)
         var ids = (await app.Get<ISites_API>().GetSiteIDs()).Trim(';').Split(';').Select(int.Parse);
         var sites = await db.GetListOfSites();
         Assert.Equal(ids.Order(), sites.Select(s => s.StationID).Order());
+        Assert.All(sites, s => Assert.Equal(s.ServicesString.Split(';').Length, s.ListOfServices.Count));
         var autohof = sites.Single(s => s.StationID == 102);
         Assert.Equal(48.212, autohof.Latitude);
         Assert.Contains(autohof.ListOfServices, s => s.Name == "bis 7,5t");
