@@ -57,21 +57,16 @@ namespace TorroRel.Services
 
 
 
-        private Task startImport;
-
         public async Task Init()
         {
             // The service and site imports run in the background and Init does not wait for them;
             // _siteCollection is read from the local database straight away, so it holds the data
-            // from before this import until CheckForSiteUpdates reloads it. Home and the map both
-            // call Init at start; the import is started once, as two at a time collide in the
-            // database.
-            startImport ??= Task.Run(async () =>
+            // from before this import until CheckForSiteUpdates reloads it.
+            Task.Run(async () =>
             {
                 await CheckForServiceUpdates();
                 CheckForUpdates().IgnoreAwait();
-            });
-            startImport.IgnoreAwait();
+            }).IgnoreAwait();
 
             _siteCollection = await _database.GetListOfSites();
         }
