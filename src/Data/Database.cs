@@ -498,13 +498,13 @@ namespace TorroRel.Data
             {
                 var card = await db.GetAsync<CardDBModel>(iD);
                 // GetAsync throws when no card has this ID, and the catch then returns null.
-                // CurrentPrepaidValue is not copied here, unlike in GetlistOfCards.
                 return new()
                 {
                     ID = card.ID,
                     Name = card.Name,
                     isLocked = card.isLocked,
                     isPrepaid = card.isPrepaid,
+                    CurrentPrepaidValue = card.CurrentPrepaidValue,
                     Identifier = card.Identifier,
                 };
             }
