@@ -91,6 +91,7 @@ public partial class DeliveryNoteDispatch_VM : ObservableObject
     public void Setup(Card card)
     {
         SelectedCard = card;
+        ShowConfirmation = false;
     }
 
     private bool IsValidEmail(string email)
