@@ -145,6 +145,11 @@ public sealed class Screen(Window window)
             case ItemsView iv:
                 Items(iv, d);
                 return;
+            case RefreshView rv when tap == null:
+                // A pull on the list: MAUI runs the view's Command when IsRefreshing turns true.
+                Line(d, "refresh" + (rv.IsRefreshing ? " (busy)" : ""), rv, () => rv.IsRefreshing = true);
+                Walk(rv.Content, d + 1);
+                return;
             case Microsoft.Maui.Controls.Maps.Map map:
                 var region = map.VisibleRegion;
                 Line(d, region == null ? "map" : string.Create(CultureInfo.InvariantCulture,
