@@ -506,12 +506,18 @@ namespace TorroRel.ViewModels
                 StatusImage = "waiting.gif";
                 Status = "Einen Moment bitte";
             }
+            else
+            {
+                CurrentView = _activeProcess;
+                _activeProcess.StartObserver();
+            }
         }
 
         private Task<bool> TransactionInProcess()
         {
-            // Always returns false, so PayTapped always goes on to CheckCards.
-            return Task.FromResult(false);
+            // A charging process started earlier and not yet finished is shown instead of the card
+            // choice.
+            return Task.FromResult(UserSettings.IsEmobility && UserSettings.PendingTransaction && !string.IsNullOrEmpty(UserSettings.PendingTransactionID));
         }
 
         private async Task StartTNDpayFuel()
@@ -914,6 +920,7 @@ namespace TorroRel.ViewModels
                     return;
                 }
             }
+            await SetStatus(result);
             // Codes 5 and 10 are the only ones that count as a finished transaction. Every other
             // code of 5 or more, including 6 and 7, goes to the error branch.
             if (result.statusCode == 5 || result.statusCode == 10)
