@@ -65,7 +65,7 @@ public class ApiClientTests(AppFixture app)
         var api = app.Get<ICard_API>();
 
         var card = await api.GetCardByID(1001);
-        Assert.Equal("927600 10012345 0042", card.Name);
+        Assert.Equal("927600 100123 0042", card.Name);
         Assert.Equal("Spedition Huber GmbH", card.Company.Name);
         Assert.Null(await api.GetCardByID(4711));
 
@@ -131,7 +131,7 @@ public class ApiClientTests(AppFixture app)
     public async Task VerifyCard_AcceptsTheRightPin_AndRefusesAWrongOne()
     {
         var api = app.Get<ICard_API>();
-        string number = HttpUtility.UrlEncode(Crypto.Encrypt("927600:10012345:" + "0042".TrimStart('0')));
+        string number = HttpUtility.UrlEncode(Crypto.Encrypt("927600:100123:" + "0042".TrimStart('0')));
 
         Assert.Equal(["Pin correct", "1001"], await api.GetVerificationForCardByID(number, HttpUtility.UrlEncode(Crypto.Encrypt("4711"))));
         Assert.Equal(["Pin wrong"], await api.GetVerificationForCardByID(number, HttpUtility.UrlEncode(Crypto.Encrypt("4712"))));

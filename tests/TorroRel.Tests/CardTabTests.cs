@@ -10,8 +10,8 @@ using CardModel = TorroRel.Models.Card;
 
 namespace TorroRel.Tests;
 
-/// <summary>The Card tab against the backend's cards 1001 (927600 10012345 0042, PIN 4711, company wants
-/// contact) and 1002 (927600 20067890 7, PIN 1234, prepaid 150 €). Each test starts without stored cards.</summary>
+/// <summary>The Card tab against the backend's cards 1001 (927600 100123 0042, PIN 4711, company wants
+/// contact) and 1002 (927600 200678 7, PIN 1234, prepaid 150 €). Each test starts without stored cards.</summary>
 [Collection("app")]
 public class CardTabTests(AppFixture app) : IAsyncLifetime
 {
@@ -76,8 +76,8 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
 
     async Task AddBoth()
     {
-        await Add("10012345", "0042", "4711");
-        await Add("20067890", "7", "1234");
+        await Add("100123", "0042", "4711");
+        await Add("200678", "7", "1234");
     }
 
     /// <summary>Leaves the Card tab and comes back, which clears its badge.</summary>
@@ -112,7 +112,7 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
     [Fact]
     public async Task J10_CreditBadge_OnlyWhenTheCreditRoseSinceItWasStored_NotAfterARename()
     {
-        await Add("20067890", "7", "1234");
+        await Add("200678", "7", "1234");
         ReopenCardTab();
         Assert.Equal("0", Ui(() => home.ShowCardBadge));
 
@@ -141,16 +141,16 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
         int shown = HostPlatform.Log.Count;
 
         await Verify(vm, "", "", "4711");
-        await Verify(vm, "10012345", "0042", "47");
+        await Verify(vm, "100123", "0042", "47");
         Assert.Single(AppFixture.Shown(shown), "[toast] PIN oder Ausweisnummer falsch!");
         Assert.Equal(0, UserSettings.WrongPINCounter);
 
-        await Verify(vm, "10012345", "0042", "1111");
+        await Verify(vm, "100123", "0042", "1111");
         Assert.Equal(1, UserSettings.WrongPINCounter);
         Assert.True(Ui(() => vm.ShowPiINisWrongHint));
         Assert.Same(vm, Ui(() => AppFixture.TopPopup<AddCard>().BindingContext));
 
-        await Verify(vm, "10012345", "42", "4711");
+        await Verify(vm, "100123", "42", "4711");
         Assert.Null(AppFixture.TopPopup<AddCard>());
         Assert.Equal(0, UserSettings.WrongPINCounter);
         Assert.Equal([1001], (await db.GetlistOfCards()).Select(c => c.ID));
@@ -163,10 +163,10 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
     public async Task J11_PinLock_ThreeWrongPinsLockTheFormForTenMinutes_ThenItOpensAgain()
     {
         var vm = await Open<AddCard, AddCard_VM>(card.AddCardCommand);
-        await Verify(vm, "10012345", "0042", "1111");
-        await Verify(vm, "10012345", "0042", "2222");
+        await Verify(vm, "100123", "0042", "1111");
+        await Verify(vm, "100123", "0042", "2222");
         Assert.False(Ui(() => vm.IsLocked));
-        await Verify(vm, "10012345", "0042", "3333");
+        await Verify(vm, "100123", "0042", "3333");
         Assert.True(Ui(() => vm.IsLocked));
         Assert.StartsWith("Bitte versuche es in 9:", Ui(() => vm.LockTime));
 
@@ -202,9 +202,9 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
     [Fact]
     public async Task J13_RenameCard_StoresTheNameAndShowsIt()
     {
-        await Add("10012345", "0042", "4711");
+        await Add("100123", "0042", "4711");
         var vm = await Open<popRenameCard, popRenameCard_VM>(card.RenameCardCommand);
-        await AppFixture.Until(() => vm.NewName == "927600 10012345 0042");
+        await AppFixture.Until(() => vm.NewName == "927600 100123 0042");
 
         AppFixture.OnUi(() => vm.NewName = "Firmenwagen");
         await Run(vm.SaveCommand);
@@ -232,7 +232,7 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
     [Fact]
     public async Task J15_TransactionHistory_NewestFirst_DetailsSendTheReceiptCopy()
     {
-        await Add("10012345", "0042", "4711");
+        await Add("100123", "0042", "4711");
         var list = await Open<TransactionList, TransactionList_VM>(card.GetTransactionListCommand);
         await AppFixture.Until(() => !list.IsBusy && list.ListOfTransactions.Count > 0);
         var times = Ui(() => list.ListOfTransactions.Select(t => t.TimeOfTransaction).ToList());
@@ -253,7 +253,7 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
     [Fact]
     public async Task J16_DeliveryNoteSettings_FailureKeepsTheForm_NeedConformationAsksToConfirm_SuccessCloses()
     {
-        await Add("20067890", "7", "1234");
+        await Add("200678", "7", "1234");
         var vm = await Open<DeliveryNoteDispatchSettings, DeliveryNoteDispatch_VM>(card.OpenDeliveryNoteDispatchSettingsCommand);
 
         AppFixture.OnUi(() => (vm.SelectedCard.EMailAdress, vm.SelectedCard.AutomatedDeliveryNoteDispatch) = ("", true));
@@ -276,7 +276,7 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
     [Fact]
     public async Task J17_RequestCredit_OkDoesNothingMore_CancelCloses()
     {
-        await Add("20067890", "7", "1234");
+        await Add("200678", "7", "1234");
         AppFixture.Tap(card.RequestCreditCommand);
         var vm = Ui(() => (popRequestCredit_VM)AppFixture.TopPopup<popRequestCredit>().BindingContext);
 
@@ -289,7 +289,7 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
     [Fact]
     public async Task J19_ContactOperator_PostsTheCompanyFeedback()
     {
-        await Add("10012345", "0042", "4711");
+        await Add("100123", "0042", "4711");
         Assert.True(Ui(() => card.CurrentCard.Company.ContactWanted));
         var vm = await Open<popContact, Contact_VM>(card.CompanyFeedbackCommand);
         Assert.True(Ui(() => vm.IsCompanyFeedback));
@@ -305,7 +305,7 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
     [Fact]
     public async Task J20_Hotline_DialsTheNumber()
     {
-        await Add("10012345", "0042", "4711");
+        await Add("100123", "0042", "4711");
         int shown = HostPlatform.Log.Count;
         await Run(card.CallHotlineCommand);
         Assert.Contains("[dial] 0800/5550100", AppFixture.Shown(shown));
@@ -314,7 +314,7 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
     [Fact]
     public async Task J21_TNDpayStatus_TellsThisPhoneIsLinkedToTheCard()
     {
-        await Add("10012345", "0042", "4711");
+        await Add("100123", "0042", "4711");
         string text = null;
         // The status arrives in the background after the card is shown: until then the message is empty.
         await AppFixture.Until(async () =>
@@ -331,7 +331,7 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
     [Fact]
     public async Task Z_J18_BlockCard_BlocksItAtTheBackendAndStoresItLocked()
     {
-        await Add("20067890", "7", "1234");
+        await Add("200678", "7", "1234");
         var vm = await Open<popDisableCard, popDisableCard_VM>(card.DisableCardCommand);
         int shown = HostPlatform.Log.Count;
 

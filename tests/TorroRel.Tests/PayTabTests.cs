@@ -28,8 +28,8 @@ public class PayTabTests(AppFixture app) : IAsyncLifetime
     {
         await AppFixture.CloseAllPopups();
         storedBefore = (await db.GetlistOfCards()).Select(c => c.ID).ToList();
-        await db.InsertOrUpdateCard(new Models.Card { ID = 1001, CardNumber = ["927600", "10012345", "0042"] });
-        await db.InsertOrUpdateCard(new Models.Card { ID = 1003, CardNumber = ["927600", "30054321", "9"] });
+        await db.InsertOrUpdateCard(new Models.Card { ID = 1001, CardNumber = ["927600", "100123", "0042"] });
+        await db.InsertOrUpdateCard(new Models.Card { ID = 1003, CardNumber = ["927600", "300543", "9"] });
         pendingBefore = (UserSettings.PendingTransaction, UserSettings.PendingTransactionID);
         tabBefore = AppFixture.OnUi(() => home.SelectedIndex);
         AppFixture.OnUi(() => home.SelectedIndex = 0);
