@@ -3,6 +3,7 @@ namespace TorroRel.ViewModels;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using TorroRel.Data;
+using TorroRel.Helper;
 using TorroRel.Services.Interfaces;
 using TorroRel.Views;
 
@@ -10,9 +11,11 @@ public partial class popSelectType_VM : ObservableObject
 {
     IPopupController _popupController;
     readonly IDatabase _database;
+    readonly ISiteService _siteService;
 
-    public popSelectType_VM(IRepositoryFactory _repositoryFactory, IPopupController _messageService)
+    public popSelectType_VM(IRepositoryFactory _repositoryFactory, IPopupController _messageService, ISiteService siteService)
     {
+        _siteService = siteService;
         _popupController = _messageService;
         _database = _repositoryFactory.Database;
     }
@@ -62,5 +65,8 @@ public partial class popSelectType_VM : ObservableObject
         UserSettings.PendingTransactionID = string.Empty;
 
         await _database.ResetDatabase();
+        // The emptied tables are filled again with the charging catalogue and stations.
+        await _siteService.CheckForServiceUpdates();
+        Task.Run(_siteService.CheckForUpdates).IgnoreAwait();
     }
 }
