@@ -8,6 +8,7 @@ using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 [assembly: TestCaseOrderer("TorroRel.Tests.ByClassThenName", "TorroRel.Tests")]
+[assembly: TestFramework("TorroRel.Tests.ClassesInNameOrder", "TorroRel.Tests")]
 
 namespace TorroRel.Tests;
 
@@ -84,4 +85,25 @@ public class ByClassThenName : ITestCaseOrderer
     public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase =>
         testCases.OrderBy(t => t.TestMethod.TestClass.Class.Name, StringComparer.Ordinal)
                  .ThenBy(t => t.TestMethod.Method.Name, StringComparer.Ordinal);
+}
+
+/// <summary>
+/// xunit orders test cases within a class only; its classes run in the order the runner lists them.
+/// This hands the test cases over sorted by class name, so the classes of the one collection run in name order.
+/// </summary>
+public class ClassesInNameOrder(IMessageSink sink) : XunitTestFramework(sink)
+{
+    protected override ITestFrameworkExecutor CreateExecutor(System.Reflection.AssemblyName name) =>
+        new Executor(name, SourceInformationProvider, DiagnosticMessageSink);
+
+    sealed class Executor(System.Reflection.AssemblyName name, ISourceInformationProvider source, IMessageSink sink)
+        : XunitTestFrameworkExecutor(name, source, sink)
+    {
+        protected override async void RunTestCases(IEnumerable<IXunitTestCase> testCases, IMessageSink executionSink, ITestFrameworkExecutionOptions options)
+        {
+            using var runner = new XunitTestAssemblyRunner(TestAssembly,
+                testCases.OrderBy(t => t.TestMethod.TestClass.Class.Name, StringComparer.Ordinal), DiagnosticMessageSink, executionSink, options);
+            await runner.RunAsync();
+        }
+    }
 }
