@@ -55,7 +55,8 @@ namespace TorroRel.ViewModels
             ShowNewsBadge = "0";
 
             // The version check starts on a background thread so the constructor does not wait for
-            // it; site data is started once, by Maps_VM, which waits for it before the map is set up.
+            // it. The site data import is started by the map (Maps_VM), which Home always builds
+            // next; a second import running alongside it breaks the catalogue tables.
 
             VersionTracking.Track();
             // A badge value of "1" shows the badge and "0" hides it; selecting the card or news
