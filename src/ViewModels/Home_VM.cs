@@ -54,9 +54,8 @@ namespace TorroRel.ViewModels
             ShowCardBadge = "0";
             ShowNewsBadge = "0";
 
-            // Site data and the version check start on background threads so the constructor does
-            // not wait for them.
-            _ = Task.Run(_siteService.Init);
+            // The version check starts on a background thread so the constructor does not wait for
+            // it; the site data is started by Maps_VM, which Home always builds with it.
 
             VersionTracking.Track();
             // A badge value of "1" shows the badge and "0" hides it; selecting the card or news
