@@ -15,6 +15,9 @@ public partial class popSetFilter : PopupPage
 	{
 		_vm = vm;
 		InitializeComponent();
+        ButtonTemplate.LoadTemplate = CreateFilterItemButton;
+        ImageButtonTemplateWithText.LoadTemplate = new ch().LoadDataTemplate;
+        ImageButtonTemplate.LoadTemplate = LoadDataTemplate().LoadTemplate;
         BindingContext = _vm;
         Appearing += OnAppearing;
     }
