@@ -152,6 +152,9 @@ public sealed class Screen(Window window)
                     map, region == null ? null : () => map.SendMapClick(region.Center));
                 foreach (var pin in map.Pins.ToList())
                     Line(d + 1, $"pin {Q(pin.Label)} {Q(pin.Address)}", map, () => pin.SendMarkerClick());
+                foreach (var line in map.MapElements.OfType<Polyline>().ToList())
+                    Note(d + 1, string.Create(CultureInfo.InvariantCulture,
+                        $"line {line.Geopath.Count} points {line.Geopath.FirstOrDefault()?.Latitude:0.####},{line.Geopath.FirstOrDefault()?.Longitude:0.####} -> {line.Geopath.LastOrDefault()?.Latitude:0.####},{line.Geopath.LastOrDefault()?.Longitude:0.####}"));
                 return;
             case ViewSwitcher vs:
                 Walk(vs.Children.ElementAtOrDefault(vs.SelectedIndex) as Element, d);
