@@ -85,8 +85,8 @@ namespace TorroRel.ViewModels
 
 
         /// <summary>
-        /// Both background tasks are started here as well, so each is started once by this view
-        /// model and once by the home view model.
+        /// Both background tasks are started here as well: the version check is also started by the
+        /// home view model, and the site import by the map's view model.
         /// </summary>
         public Loading_VM(ICustomLogger logger,  TorroRel.Home home, IUpdateChecker updateChecker, IPopupController messageService, ISiteService _siteService)
         {

@@ -43,6 +43,8 @@ public partial class Settings_VM : ObservableObject
 
         // Static event: this view model stays subscribed and is never removed from it.
         popSelectFavoriteProduct_VM.FavoriteChanged += GetData;
+        // The first-launch choice of fuel or charging changes the mode and the favourite.
+        popSelectType_VM.onReset += () => { IsEmobility = UserSettings.IsEmobility; GetData(); };
         // These callbacks replace any set earlier, so only the last created instance is told about
         // imports.
         _siteService.onImportIsRunning = () =>

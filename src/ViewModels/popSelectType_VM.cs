@@ -3,7 +3,6 @@ namespace TorroRel.ViewModels;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using TorroRel.Data;
-using TorroRel.Helper;
 using TorroRel.Services.Interfaces;
 using TorroRel.Views;
 
@@ -65,8 +64,9 @@ public partial class popSelectType_VM : ObservableObject
         UserSettings.PendingTransactionID = string.Empty;
 
         await _database.ResetDatabase();
-        // The emptied tables are filled again with the charging catalogue and stations.
+        // The emptied tables are filled again with the charging catalogue and stations before
+        // listeners redraw from them.
         await _siteService.CheckForServiceUpdates();
-        Task.Run(_siteService.CheckForUpdates).IgnoreAwait();
+        await _siteService.CheckForUpdates();
     }
 }

@@ -23,12 +23,12 @@ namespace TorroRel.Views
         /// Popup that asks the user to confirm a fuel card credit request; OK and Abbrechen in the
         /// XAML bind to cmdOK and cmdClose on its own view model.
         /// </summary>
-        public popRequestCredit()
+        public popRequestCredit(TorroRel.Data.APIs.Interfaces.ICustomer_API customer_API, int cardID)
 		{
 			InitializeComponent ();
             // Each popup instance creates a fresh view model, so no state carries over between
             // openings.
-            BindingContext=new popRequestCredit_VM();
+            BindingContext=new popRequestCredit_VM(customer_API, cardID);
         }
 	}
 }

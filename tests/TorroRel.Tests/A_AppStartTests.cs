@@ -67,18 +67,21 @@ public class A_AppStartTests(AppFixture app)
     }
 
     [Fact]
-    public async Task SelectType_Charging_EmptiesAndRefillsTheStationsWithChargingSites()
+    public async Task SelectType_Charging_RefillsTheStations_ThenTheMapShowsChargingSitesAndSettingsTheMode()
     {
         var db = app.Get<IDatabase>();
+        var map = app.Get<Maps_VM>();
+        var settings = app.Get<Settings_VM>();
         await app.Get<IPopupController>().GetSelectType();
         AppFixture.Tap(app.Get<popSelectType_VM>().ChangeTypeCommand, "2");
 
-        Assert.Null(AppFixture.TopPopup<PopupPage>());
+        await AppFixture.Until(() => AppFixture.TopPopup<PopupPage>() == null, 60);
         Assert.True(UserSettings.IsEmobility);
-        await AppFixture.Until(async () => (await db.GetListOfSites()).Select(s => s.StationID).Order().SequenceEqual([104, 205, 206]), 60);
+        Assert.Equal([104, 205, 206], (await db.GetListOfSites()).Select(s => s.StationID).Order());
         Assert.Equal([20, 21, 22], (await db.GetListOfProducts()).Select(p => p.ID));
+        await AppFixture.Until(() => map.CurrentMap.Pins.Any(p => p.Label == "104"), 5);
+        Assert.Equal((true, "Typ 2 -AC-"), AppFixture.OnUi(() => (settings.IsEmobility, settings.FavoriteFuel)));
 
-        var settings = app.Get<Settings_VM>();
         AppFixture.Tap(settings.ChangeTypeCommand, "1");
         await AppFixture.Until(async () => !settings.ImportIsRunning && (await db.GetListOfSites()).Any(s => s.StationID == 101), 60);
     }

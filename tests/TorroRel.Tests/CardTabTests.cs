@@ -101,6 +101,15 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
         Assert.InRange(times.Count, 1, 4);
         Assert.Equal(times.OrderByDescending(t => t), times);
         Assert.Equal("tndpaylogo", Ui(() => card.LantalorPayValidLogo));
+        var (row, colour) = Ui(() =>
+        {
+            var list = ((IVisualTreeElement)profile.CurrentView).GetVisualTreeDescendants().OfType<ListView>().Single();
+            var grid = (Grid)((ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[0]).View;
+            return (grid.Children.OfType<Label>().Select(l => l.Text).ToList(), ((LinearGradientBrush)grid.Background).GradientStops[0].Color);
+        });
+        var first = Ui(() => card.ListOfTransactions[0]);
+        Assert.Equal([first.Total.ToString("C"), first.TimeOfTransaction.ToString("dd.MM.yy"), first.TimeOfTransaction.ToString("HH:mm") + " Uhr", first.Product], row);
+        Assert.Equal(Color.FromArgb("#FFC800"), colour);
 
         var stored = await db.GetCardByID(1002);
         stored.Name = "Bäckerei";
@@ -242,9 +251,17 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
 
         var details = await Open<popTransactionDetails, popTransactionDetails_VM>(list.ShowTransactionDetailsCommand, tour);
         await AppFixture.Until(() => details.SelectedTransaction == tour && details.EMailIsVerified);
-        await Run(details.SendNoteCommand);
+        AppFixture.Tap(details.SendNoteCommand);
+        // The banner shows while the popup pauses before it closes.
+        await AppFixture.Until(() => details.RequestSuccess && AppFixture.TopPopup<popTransactionDetails>() != null);
+        await AppFixture.Until(() => !details.SendNoteCommand.IsRunning);
 
-        Assert.True(Ui(() => details.RequestSuccess));
+        Assert.Null(AppFixture.TopPopup<popTransactionDetails>());
+        var other = Ui(() => list.ListOfTransactions.First(t => t != tour));
+        await Open<popTransactionDetails, popTransactionDetails_VM>(list.ShowTransactionDetailsCommand, other);
+        await AppFixture.Until(() => details.SelectedTransaction == other);
+        Assert.False(Ui(() => details.RequestSuccess));
+        await Run(details.CloseCommand);
         Assert.NotNull(AppFixture.TopPopup<TransactionList>());
         await Run(list.BackCommand);
         Assert.Null(AppFixture.TopPopup<TransactionList>());
@@ -274,15 +291,20 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
     }
 
     [Fact]
-    public async Task J17_RequestCredit_OkDoesNothingMore_CancelCloses()
+    public async Task J17_RequestCredit_OkAsksTheIssuerAndCloses_CancelCloses()
     {
         await Add("200678", "7", "1234");
         AppFixture.Tap(card.RequestCreditCommand);
         var vm = Ui(() => (popRequestCredit_VM)AppFixture.TopPopup<popRequestCredit>().BindingContext);
+        int shown = HostPlatform.Log.Count;
 
         AppFixture.Tap(vm.cmdOK);
-        Assert.NotNull(AppFixture.TopPopup<popRequestCredit>());
-        AppFixture.Tap(vm.cmdClose);
+        await AppFixture.Until(() => AppFixture.TopPopup<popRequestCredit>() == null);
+        // The first toast is the backend's acceptance of the company message.
+        Assert.Equal(["[toast] Vielen Dank für Dein Feeback!", "[toast] Deine Anfrage wurde an Deinen Kartenherausgeber weiter geleitet."], AppFixture.Shown(shown));
+
+        AppFixture.Tap(card.RequestCreditCommand);
+        AppFixture.Tap(Ui(() => ((popRequestCredit_VM)AppFixture.TopPopup<popRequestCredit>().BindingContext).cmdClose));
         Assert.Null(AppFixture.TopPopup<popRequestCredit>());
     }
 
@@ -340,6 +362,7 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
         Assert.Contains("[toast] Karte wurde gesperrt!", AppFixture.Shown(shown));
         Assert.Null(AppFixture.TopPopup<popDisableCard>());
         Assert.True((await db.GetCardByID(1002)).isLocked);
+        Assert.Equal("Bäckerei Schmidt", Ui(() => card.CurrentCard.Company?.Name));
         Assert.True((await app.Get<ICard_API>().GetCardByID(1002)).isLocked);
     }
 }

@@ -163,6 +163,9 @@ public class PayTabTests(AppFixture app) : IAsyncLifetime
         await NewView<PrepareTNDpayFuel>(vm.SelectStationCommand, 101);
         await PrepareStart(1);
         Assert.Equal(3, AppFixture.OnUi(() => ((Layout)vm.CurrentView.FindByName<Grid>("grdSelectFuel").Children[0]).Count));
+        var prices = AppFixture.OnUi(() => ((IVisualTreeElement)vm.CurrentView.FindByName<Grid>("grdSelectFuel")).GetVisualTreeDescendants()
+            .OfType<Label>().Where(l => l.FormattedText != null).Select(l => string.Concat(l.FormattedText.Spans.Select(s => s.Text))).ToList());
+        Assert.Contains("1.659 €", prices);
 
         await Step(vm.StartTransactionCommand, null, "frmTransactionCommunication");
         await AppFixture.Until(() => vm.Status == "Tankvorgang abgeschlossen", 40);

@@ -27,6 +27,8 @@ namespace TorroRel.ViewModels.CardData
 
         private readonly ICard_API _card_API;
 
+        private readonly ICustomer_API _customer_API;
+
         private readonly IPopupController _messageService;
 
         [ObservableProperty]
@@ -78,7 +80,7 @@ namespace TorroRel.ViewModels.CardData
         public static Action<int> onRestestTransactionList;
 
         [RelayCommand]
-        private async Task RequestCredit() => await MopupService.Instance.PushAsync(new popRequestCredit());
+        private async Task RequestCredit() => await MopupService.Instance.PushAsync(new popRequestCredit(_customer_API, CurrentCard.ID));
 
         [RelayCommand]
         private async Task AddCard() => await _messageService.GetAddCard();
@@ -131,6 +133,7 @@ namespace TorroRel.ViewModels.CardData
             _logger = logger;
             _pay_API = repositoryFactory.TNDpay_Api;
             _card_API = repositoryFactory.Card_Api;
+            _customer_API = repositoryFactory.Customer_Api;
             _messageService = messageService;
             IsLANTALORCard = true;
             // The first fetch starts without being awaited, so the constructor returns before any
@@ -151,12 +154,12 @@ namespace TorroRel.ViewModels.CardData
         }
 
         /// <summary>
-        /// Disabling any card falls back to the first card in the list. This needs ListOfCards to
-        /// hold at least one card.
+        /// Disabling any card falls back to the first card in the list, shown as a selection shows
+        /// it. This needs ListOfCards to hold at least one card.
         /// </summary>
         private void Disable(object arg1, int arg2)
         {
-            CurrentCard = ListOfCards[0];
+            Select(ListOfCards[0].ID);
         }
 
         private void Select(int ID)

@@ -32,14 +32,25 @@ namespace TorroRel.ViewModels.CardData
             }
         }
 
-        public popRequestCredit_VM()
-        {
+        private readonly ICustomer_API _customer_API;
 
+        private readonly int _cardID;
+
+        public popRequestCredit_VM(ICustomer_API customer_API, int cardID)
+        {
+            _customer_API = customer_API;
+            _cardID = cardID;
         }
 
-        private void SendRequest()
+        /// <summary>
+        /// Asks the issuer of the card for credit, tells the user it was passed on and closes the
+        /// popup.
+        /// </summary>
+        private async void SendRequest()
         {
-
+            await _customer_API.SendCompanyFeedback(_cardID, "Guthabenanfrage", "Bitte um Guthaben für die Tankkarte.", "");
+            await CashRequestRecieved();
+            await MopupService.Instance.PopAsync();
         }
     }
 }

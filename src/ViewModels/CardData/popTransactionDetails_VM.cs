@@ -41,15 +41,15 @@ public partial class popTransactionDetails_VM : ObservableObject
 		// or not the request succeeded.
 		RequestSuccess = await _lantalorPay_API.RequestDeliveryNote(SelectedTransaction.ID);
 
-		Task.Delay(3000).Wait();
+		await Task.Delay(3000);
 
 		await _popups.PopLastPopup();
 		IsBusy = false;
 	}
 
 	/// <summary>
-	/// Sets the transaction and the e-mail flag before the popup is shown; IsBusy is reset so the
-	/// send action starts enabled.
+	/// Sets the transaction and the e-mail flag before the popup is shown; IsBusy and RequestSuccess
+	/// are reset so the send action starts enabled and without the last banner.
 	/// </summary>
 	public async Task Setup(Transaction _transaction, bool eMailIsVerified)
 	{
@@ -58,6 +58,7 @@ public partial class popTransactionDetails_VM : ObservableObject
 			SelectedTransaction = _transaction;
 			EMailIsVerified = eMailIsVerified;
 			IsBusy = false;
+			RequestSuccess = false;
 		});
 	}
 

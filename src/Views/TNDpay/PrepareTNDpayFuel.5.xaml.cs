@@ -43,9 +43,9 @@ namespace TorroRel.Views.TNDpay
             priceLabel.Triggers.Add(noPriceTrigger);
 
             var priceSpan = new Span();
-            // With stringFormat "{0:F2}", a numeric price shows two decimals; a string value
-            // passes through unformatted.
-            priceSpan.SetBinding(Span.TextProperty, new Binding("lastKnownPrice", stringFormat: "{0:F2}"));
+            // The PriceConverter cuts the price after two decimals, so 1.659 shows as "1.65".
+            priceSpan.SetBinding(Span.TextProperty,
+                new Binding("lastKnownPrice", converter: (IValueConverter)FindStaticResource("PriceConverter")));
             var priceTailSpan = new Span();
             // The SubstringConverter output is appended in a smaller font after the main price and
             // before the currency sign.
