@@ -61,8 +61,8 @@ public partial class popStationInfoSmall : PopupPage
         // when e-mobility is on, and e-mobility shows plugs regardless of price.
         var view = (View)dataTemplate.CreateContent();
 
-		// Adds without clearing, so calling Setup again on the same popup stacks another price
-		// view.
+		// The popup is kept for the next station, so the last price view goes first.
+		priceGrid.Children.Clear();
 		priceGrid.Children.Add(view);
     }
 }

@@ -91,6 +91,8 @@ public sealed class SiteRec
     public DateTime LastUpdate { get; set; }
     public bool Closed { get; set; }
     public bool Disturbed { get; set; }
+    /// The image hosts have a photo of the site.
+    public bool HasImage { get; set; }
     /// The products the site sells (fuels or plugs) with their price strings "1.799".
     public List<PriceRec> Prices { get; set; } = new();
     public List<ChargePointRec> ChargePoints { get; set; } = new();
@@ -217,7 +219,7 @@ public static class Geo
     }
 }
 
-/// The app's card scheme (src/Services/Crypto_New.cs): AES-256-CBC, PKCS7, key then IV from one
+/// The app's card scheme (src/Services/Crypto.cs): AES-256-CBC, PKCS7, key then IV from one
 /// Rfc2898DeriveBytes(password, ASCII salt, 1000, SHA256) stream, Base64.
 public static class CardCrypto
 {
@@ -230,12 +232,6 @@ public static class CardCrypto
         aes.Key = bytes[..32];
         aes.IV = bytes[32..];
         return aes;
-    }
-
-    public static string Encrypt(string text, CryptoSettings c)
-    {
-        using var aes = Algorithm(c);
-        return Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(Encoding.UTF8.GetBytes(text), 0, Encoding.UTF8.GetByteCount(text)));
     }
 
     /// Null when the text is not Base64 or does not decrypt with this password and salt.

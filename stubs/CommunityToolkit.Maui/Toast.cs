@@ -12,8 +12,6 @@ namespace CommunityToolkit.Maui.Core
     public interface IToast
     {
         Task Show(CancellationToken token = default);
-
-        Task Dismiss(CancellationToken token = default);
     }
 }
 
@@ -27,9 +25,6 @@ namespace CommunityToolkit.Maui.Alerts
     {
         /// <summary>Raised with the toast and its text for every toast shown.</summary>
         public static event EventHandler<string>? Shown;
-
-        /// <summary>Raised with the toast and its text for every toast dismissed.</summary>
-        public static event EventHandler<string>? Dismissed;
 
         Toast(string text, ToastDuration duration, double textSize)
         {
@@ -49,13 +44,6 @@ namespace CommunityToolkit.Maui.Alerts
         {
             token.ThrowIfCancellationRequested();
             Shown?.Invoke(this, Text);
-            return Task.CompletedTask;
-        }
-
-        public Task Dismiss(CancellationToken token = default)
-        {
-            token.ThrowIfCancellationRequested();
-            Dismissed?.Invoke(this, Text);
             return Task.CompletedTask;
         }
     }

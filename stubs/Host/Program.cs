@@ -1,7 +1,7 @@
 // Stands in for the phone (MAUI's Android host) as a console program; not the real thing.
 //   dotnet run --project stubs/Host -- --api http://127.0.0.1:5080 --location 48.137,11.575
 //        [--data DIR] [--version 1.0.0] [--offline]
-// Then type: tap N | type N text | back | quit
+// Then type: tap N | tap 0 (outside the popup) | type N text | back | quit
 using System.Globalization;
 using TorroRel.Host;
 

@@ -1,6 +1,7 @@
 // Stands in for the phone's screen (MAUI's Android host draws and takes touches); not the real thing.
 // Render() writes the window's page, or the top popup over it, as numbered lines: only what is
-// visible. Do() carries out "tap N", "type N text" and "back" on what the last Render() numbered.
+// visible. Do() carries out "tap N", "type N text" and "back" on what the last Render() numbered;
+// "tap 0" is a tap outside the top popup.
 using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -45,11 +46,12 @@ public sealed class Screen(Window window)
         if (parts.Length >= 2 && !int.TryParse(parts[1], out n)) return "N must be a number";
         return HostPlatform.Ui.Invoke(() => (parts.FirstOrDefault(), n) switch
         {
+            ("tap", 0) when parts.Length > 1 => Outside(),
             ("tap", > 0) when n <= _targets.Count => Run(n, _targets[n - 1].Tap, t => t()),
             ("type", > 0) when n <= _targets.Count => Run(n, _targets[n - 1].Type, t => t(parts.Length > 2 ? parts[2] : "")),
             ("tap" or "type", _) => $"no [{n}] on the screen",
             ("back", _) => Back(),
-            _ => "commands: tap N | type N text | back | quit",
+            _ => "commands: tap N | tap 0 (outside the popup) | type N text | back | quit",
         });
     }
 
@@ -59,6 +61,14 @@ public sealed class Screen(Window window)
         if (_targets[n - 1].Element is { IsEnabled: false }) return $"[{n}] is disabled";
         try { run(action); }
         catch (Exception e) { return "[error] " + (e is TargetInvocationException { InnerException: { } inner } ? inner : e); }
+        return null;
+    }
+
+    // A tap on the dimmed background around the top popup.
+    static string? Outside()
+    {
+        if (MopupService.Instance.PopupStack.LastOrDefault() is not { } top) return "(no popup)";
+        _ = top.SendBackgroundClick();
         return null;
     }
 

@@ -6,19 +6,13 @@ namespace Microsoft.Maui.Maps;
 /// <summary>A length on the ground.</summary>
 public readonly struct Distance
 {
-    const double MetersPerMile = 1609.344;
-
     public Distance(double meters) => Meters = meters;
 
     public double Meters { get; }
 
     public double Kilometers => Meters / 1000;
 
-    public static Distance FromMeters(double meters) => new(meters);
-
     public static Distance FromKilometers(double kilometers) => new(kilometers * 1000);
-
-    public static Distance FromMiles(double miles) => new(miles * MetersPerMile);
 
     /// <summary>The great-circle distance between two points (Essentials' haversine formula).</summary>
     public static Distance BetweenPositions(Location position1, Location position2) =>

@@ -13,9 +13,6 @@ public class Map : View
     public static readonly BindableProperty IsShowingUserProperty =
         BindableProperty.Create(nameof(IsShowingUser), typeof(bool), typeof(Map), false);
 
-    public static readonly BindableProperty MapTypeProperty =
-        BindableProperty.Create(nameof(MapType), typeof(MapType), typeof(Map), MapType.Street);
-
     MapSpan? _visibleRegion;
 
     public IList<Pin> Pins { get; } = new ObservableCollection<Pin>();
@@ -26,12 +23,6 @@ public class Map : View
     {
         get => (bool)GetValue(IsShowingUserProperty);
         set => SetValue(IsShowingUserProperty, value);
-    }
-
-    public MapType MapType
-    {
-        get => (MapType)GetValue(MapTypeProperty);
-        set => SetValue(MapTypeProperty, value);
     }
 
     /// <summary>The region shown; null until the first MoveToRegion.</summary>

@@ -3,13 +3,6 @@ using Microsoft.Maui.Devices.Sensors;
 
 namespace Microsoft.Maui.Maps;
 
-public enum MapType
-{
-    Street,
-    Satellite,
-    Hybrid
-}
-
 /// <summary>
 /// A region of the map: a centre and its height and width in degrees. The radius is half the
 /// smaller side, measured on the ground.

@@ -8,9 +8,6 @@ public interface IPopupNavigation
 {
     IReadOnlyList<PopupPage> PopupStack { get; }
 
-    /// <summary>Raised after every push or pop, with the stack already changed.</summary>
-    event EventHandler? PopupStackChanged;
-
     Task PushAsync(PopupPage page, bool animate = true);
 
     Task PopAsync(bool animate = true);

@@ -29,8 +29,6 @@ internal sealed class PopupNavigation : IPopupNavigation
         get { lock (_gate) return _stack.ToArray(); }
     }
 
-    public event EventHandler? PopupStackChanged;
-
     public Task PushAsync(PopupPage page, bool animate = true)
     {
         ArgumentNullException.ThrowIfNull(page);
@@ -45,7 +43,6 @@ internal sealed class PopupNavigation : IPopupNavigation
             if (page.Parent is null && Application.Current is { } app)
                 page.Parent = (Element?)app.Windows.FirstOrDefault() ?? app;
             page.SendAppearing();
-            PopupStackChanged?.Invoke(this, EventArgs.Empty);
         });
     }
 
@@ -60,7 +57,6 @@ internal sealed class PopupNavigation : IPopupNavigation
             _stack.RemoveAt(_stack.Count - 1);
         }
         page.SendDisappearing();
-        PopupStackChanged?.Invoke(this, EventArgs.Empty);
     });
 
     public async Task PopAllAsync(bool animate = true)

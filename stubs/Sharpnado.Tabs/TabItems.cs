@@ -134,9 +134,6 @@ public class TabButton : TabItem
     public static readonly BindableProperty TapCommandProperty = BindableProperty.Create(
         nameof(TapCommand), typeof(ICommand), typeof(TabButton), null);
 
-    public static readonly BindableProperty TapCommandParameterProperty = BindableProperty.Create(
-        nameof(TapCommandParameter), typeof(object), typeof(TabButton), null);
-
     public TabButton()
     {
         var icon = new Image();
@@ -150,18 +147,12 @@ public class TabButton : TabItem
         set => SetValue(TapCommandProperty, value);
     }
 
-    public object? TapCommandParameter
-    {
-        get => GetValue(TapCommandParameterProperty);
-        set => SetValue(TapCommandParameterProperty, value);
-    }
-
     public override bool IsSelectable => false;
 
     public override void Tap()
     {
-        if (TapCommand?.CanExecute(TapCommandParameter) == true)
-            TapCommand.Execute(TapCommandParameter);
+        if (TapCommand?.CanExecute(null) == true)
+            TapCommand.Execute(null);
     }
 }
 

@@ -43,6 +43,13 @@ public sealed class AppFixture : IAsyncLifetime
 
     public T Get<T>() => App.Services.GetRequiredService<T>();
 
+    /// <summary>Waits until the site import has brought every site it knows of into the database.</summary>
+    public Task ImportFinished()
+    {
+        var db = Get<TorroRel.Data.IDatabase>();
+        return Until(async () => await db.CountMissingSites() == 0 && (await db.GetListOfSites()).Count > 0, 60);
+    }
+
     public static T OnUi<T>(Func<T> func) => HostPlatform.Ui.Invoke(func);
 
     /// <summary>Runs a command as a tap would, on the UI thread, and waits until the UI settles.</summary>

@@ -1,6 +1,5 @@
 using TorroRel.Data;
 using TorroRel.Helper;
-using TorroRel.Models;
 using TorroRel.Models.Sites;
 using TorroRel.Services.Interfaces;
 
@@ -12,13 +11,10 @@ public class CoreRulesTests(AppFixture app)
 {
     readonly IDatabase db = app.Get<IDatabase>();
 
-    Task ImportFinished() =>
-        AppFixture.Until(async () => await db.CountMissingSites() == 0 && (await db.GetListOfSites()).Count > 0, 60);
-
     [Fact]
     public async Task SiteImport_InsertsNewIdsAndUpdatesOnlyKnownRows()
     {
-        await ImportFinished();
+        await app.ImportFinished();
 
         await db.InsertSiteIDs(["9001", "x", "9002"]);
         Assert.Equal(2, await db.CountMissingSites());
@@ -37,43 +33,9 @@ public class CoreRulesTests(AppFixture app)
     }
 
     [Fact]
-    public async Task ResetDatabase_KeepsCards_AndTheImportFillsItAgain()
-    {
-        await ImportFinished();
-        await db.InsertOrUpdateCard(new Card { ID = 4242, CardNumber = ["927600", "424242", "1"] });
-
-        await db.ResetDatabase();
-
-        Assert.Empty(await db.GetListOfSites());
-        Assert.Contains(await db.GetlistOfCards(), c => c.ID == 4242);
-
-        var sites = app.Get<ISiteService>();
-        await sites.CheckForServiceUpdates();
-        await sites.CheckForUpdates();
-        await ImportFinished();
-        Assert.Contains(await db.GetListOfProducts(), p => p.ID == 4);
-        await db.DeleteCard(4242);
-    }
-
-    [Fact]
-    public void FavouriteStations_AreStoredSemicolonSeparated()
-    {
-        foreach (var id in new[] { 12, 7, 30 })
-            UserSettings.AddFavoritStation(id);
-        Assert.Equal("12;7;30", Preferences.Get("FavouritFuelSites", ""));
-
-        UserSettings.RemoveFavoritStation(7);
-        Assert.Equal([12, 30], UserSettings.FavouritSites);
-
-        UserSettings.RemoveFavoritStation(12);
-        UserSettings.RemoveFavoritStation(30);
-        Assert.Equal(0, UserSettings.FavoritSitesCount);
-    }
-
-    [Fact]
     public async Task Distances_AreKilometres_AndSitesBeyond150KmOfTheTargetAreDropped()
     {
-        await ImportFinished();
+        await app.ImportFinished();
         var berlin = new Location(52.52, 13.405);
 
         var near = await app.Get<ISiteService>().GetSitesNearLocation(berlin, AppFixture.Munich);

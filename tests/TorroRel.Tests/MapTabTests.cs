@@ -195,6 +195,22 @@ public class MapTabTests(AppFixture app) : IAsyncLifetime
         foreach (var text in new[] { "LANTALOR München Mitte", "Sonnenstraße 12", "80331 München", "JETZT GEÖFFNET", "Super E5", "1.789 €" })
             Assert.Contains($"text \"{text}\"", screen);
         Assert.Contains("button \"STATIONSINFO\"", screen);
+
+        // A tap outside (the host's "tap 0") closes it and tells the map, which then ignores that tap.
+        int told = 0;
+        Action tell = () => told++;
+        popStationInfoSmall.onStationInformationIsOpend += tell;
+        var host = new Screen(app.Window);
+        host.Render();
+        host.Do("tap 0");
+        popStationInfoSmall.onStationInformationIsOpend -= tell;
+        await AppFixture.Until(() => MopupService.Instance.PopupStack.Count == 0);
+        Assert.Equal(1, told);
+
+        // Opened again, it shows the price once.
+        AppFixture.OnUi(() => vm.CurrentMap.Pins.Single(p => p.Label == "101").SendMarkerClick());
+        await AppFixture.Until(() => AppFixture.TopPopup<popStationInfoSmall>() != null && !info.IsLoading);
+        Assert.Single(Screen().Split('\n'), l => l.EndsWith("text \"1.789 €\""));
     }
 
     [Fact]
@@ -221,11 +237,13 @@ public class MapTabTests(AppFixture app) : IAsyncLifetime
         Assert.Contains(shown, l => l.StartsWith("[mail] to tankstellen@fuelservice.example: Tankstellenfeedback"));
         Assert.Contains("[open] https://www.lantalor.example/101", shown);
         Assert.IsType<popStationInfo>(AppFixture.TopPopup<popStationInfo>());
+        Assert.Equal("placeholder.jpg", details.StationImageLocation);  // 101 has no photo
 
         await AppFixture.CloseAllPopups();
         await AppFixture.OnUi(() => app.Get<IPopupController>().CallSiteInformation(104));
         AppFixture.Tap(details.ChangeHeaderTemplateCommand, "1");
         Assert.Contains("text \"Neue Schnelllader in Schwabing\"", Screen());
+        await AppFixture.Until(() => details.StationImageLocation.EndsWith("/Images/Stations/104.png"));
     }
 
     [Fact]
