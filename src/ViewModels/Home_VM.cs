@@ -59,6 +59,7 @@ namespace TorroRel.ViewModels
             // next; a second import running alongside it breaks the catalogue tables.
 
             VersionTracking.Track();
+            UserSettings.AppStartCount++;
             // A badge value of "1" shows the badge and "0" hides it; selecting the card or news
             // tab resets it to "0".
             Card_VM.onCreditIsCharged += delegate { ShowCardBadge = "1"; };

@@ -50,6 +50,7 @@ public class A_AppStartTests(AppFixture app)
     public async Task RatePopup_LaterRestartsTheCount_NoStopsThePrompt()
     {
         var rate = app.Get<popRateApp_VM>();
+        Assert.Equal(1, UserSettings.AppStartCount); // raised by the app's start
         UserSettings.AppStartCount = 6;
         await app.Get<IPopupController>().CallRateApp();
         Assert.NotNull(AppFixture.TopPopup<popRateApp>());

@@ -242,7 +242,7 @@ public class MapTabTests(AppFixture app) : IAsyncLifetime
         await AppFixture.CloseAllPopups();
         await AppFixture.OnUi(() => app.Get<IPopupController>().CallSiteInformation(104));
         AppFixture.Tap(details.ChangeHeaderTemplateCommand, "1");
-        Assert.Contains("text \"Neue Schnelllader in Schwabing\"", Screen());
+        await AppFixture.Until(() => Screen().Contains("text \"Neue Schnelllader in Schwabing\""));
         await AppFixture.Until(() => details.StationImageLocation.EndsWith("/Images/Stations/104.png"));
     }
 

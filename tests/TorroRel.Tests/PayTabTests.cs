@@ -142,6 +142,9 @@ public class PayTabTests(AppFixture app) : IAsyncLifetime
         await NewView<SelectStation>(vm.SelectCardCommand, 1001);
         Assert.Equal([101, 102], vm.StationList.Select(s => s.stationID));
         Assert.True(vm.StationList[0].distance < vm.StationList[1].distance);
+        var listed = vm.StationList[0].distance;
+        await NewView<PrepareTNDpayFuel>(vm.SelectStationCommand, 101);
+        Assert.Equal(listed, vm.SelectedStation.distance);
 
         HostPlatform.Options.Location = new Location(53.55, 9.99); // Hamburg: nothing within 50 km
         try
