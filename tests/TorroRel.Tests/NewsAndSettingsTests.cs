@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Diagnostics;
-using Microsoft.Maui.Controls.Maps;
 using Microsoft.Maui.Maps;
 using Mopups.Pages;
 using TorroRel.Data;
@@ -116,14 +115,14 @@ public class NewsAndSettingsTests(AppFixture app)
         var map = app.Get<Maps_VM>().CurrentMap;
         List<string> Pins() => AppFixture.OnUi(() => map.Pins.Select(p => p.Label).ToList());
         AppFixture.OnUi(() => { map.MoveToRegion(MapSpan.FromCenterAndRadius(new Location(48.1469, 11.4615), Distance.FromKilometers(20))); return 0; });
-        await AppFixture.Until(() => AppFixture.OnUi(() => map.VisibleRegion.Center.Longitude < 11.5));
+        await AppFixture.Until(() => map.VisibleRegion.Center.Longitude < 11.5);
         AppFixture.Tap(settings.ChangeTypeCommand, "2");
         Assert.True(UserSettings.IsEmobility && settings.IsEmobility);
         Assert.Equal("Typ 2 -AC-", settings.FavoriteFuel);
         await AppFixture.Until(async () => !settings.ImportIsRunning && await HoldsEveryBackendSite(), 60);
         Assert.Equal([104, 205, 206], (await db.GetListOfSites()).Select(s => s.StationID).Order());
         // The switch locates the user: the map is back there with each pin once.
-        await AppFixture.Until(() => AppFixture.OnUi(() => map.VisibleRegion.Center.Longitude > 11.5) && Pins().Contains("Du"));
+        await AppFixture.Until(() => map.VisibleRegion.Center.Longitude > 11.5 && map.Pins.Any(p => p.Label == "Du"));
         await Task.Delay(1000);
         Assert.Equal(["104", "Du"], Pins());
 
