@@ -85,8 +85,9 @@ namespace TorroRel.Data
             StringBuilder query = new StringBuilder();
             // Builds a single multi-row statement so every parsed ID is inserted in one round
             // trip. INSERT OR IGNORE leaves stations that already exist untouched, so their
-            // downloaded details survive a re-import.
-            query.AppendLine("INSERT OR IGNORE INTO SiteInformation (StationId) VALUES ");
+            // downloaded details survive a re-import. ServicesString starts as '', the marker of
+            // a station whose details are still missing, which SQL queries compare against too.
+            query.AppendLine("INSERT OR IGNORE INTO SiteInformation (StationId, ServicesString) VALUES ");
             int i = 0;
 
             foreach (string id in ids)
@@ -95,10 +96,10 @@ namespace TorroRel.Data
                 {
                     // IDs that are not integers are skipped, and only integers go into the SQL
                     // text, which keeps the literal values numeric. Example: ["12", "x", "40"]
-                    // becomes "(12),(40);".
+                    // becomes "(12, ''),(40, '');".
                     if (int.TryParse(id, out int stationId))
                     {
-                        query.Append($"({stationId}),");
+                        query.Append($"({stationId}, ''),");
                         i++;
                     }
                 }
@@ -323,9 +324,9 @@ namespace TorroRel.Data
                 // after the drop, the catalogue stays empty, and the catch hides it.
                 await db.DropTableAsync<Service>();
                 await db.CreateTableAsync<Service>();
-                // The cached ListOfService is not reset here, so GetListOfServices keeps returning
-                // the old list until ResetDatabase runs or the app restarts.
                 await db.InsertAllAsync(list, true);
+                // The cached ListOfService is reset, so GetListOfServices reads the new list.
+                ListOfService = new List<Service>();
             }
             catch (Exception ex)
             {
@@ -351,6 +352,7 @@ namespace TorroRel.Data
                 await db.DropTableAsync<Product>();
                 await db.CreateTableAsync<Product>();
                 await db.InsertAllAsync(list, true);
+                ListOfProducts = new List<Product>();
             }
             catch (Exception ex)
             {
@@ -377,6 +379,7 @@ namespace TorroRel.Data
                 await db.DropTableAsync<Payment>();
                 await db.CreateTableAsync<Payment>();
                 await db.InsertAllAsync(list, true);
+                ListOfPayments = new List<Payment>();
             }
             catch (Exception ex)
             {
@@ -548,15 +551,14 @@ namespace TorroRel.Data
         {
             try
             {
-                // Identifier is not copied into the stored model, so saving a card writes the
-                // model's default Identifier over any stored value.
                 CardDBModel cardDB = new()
                 {
                     ID = card.ID,
                     Name = card.Name,
                     isLocked = card.isLocked,
                     isPrepaid = card.isPrepaid,
-                    CurrentPrepaidValue = card.CurrentPrepaidValue
+                    CurrentPrepaidValue = card.CurrentPrepaidValue,
+                    Identifier = card.Identifier
 
                 };
 

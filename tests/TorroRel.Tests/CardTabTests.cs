@@ -212,6 +212,7 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
     public async Task J13_RenameCard_StoresTheNameAndShowsIt()
     {
         await Add("100123", "0042", "4711");
+        await db.UpdateItem(new Models.CardDBModel { ID = 1001, Name = "927600 100123 0042", Identifier = "Flotte 7" });
         var vm = await Open<popRenameCard, popRenameCard_VM>(card.RenameCardCommand);
         await AppFixture.Until(() => vm.NewName == "927600 100123 0042");
 
@@ -219,7 +220,8 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
         await Run(vm.SaveCommand);
 
         Assert.Null(AppFixture.TopPopup<popRenameCard>());
-        Assert.Equal("Firmenwagen", (await db.GetCardByID(1001)).Name);
+        var stored = await db.GetCardByID(1001);
+        Assert.Equal(("Firmenwagen", "Flotte 7"), (stored.Name, stored.Identifier));   // the stored identifier stays
         Assert.Equal("Firmenwagen", Ui(() => card.CurrentCard.Name));
     }
 

@@ -19,6 +19,7 @@ public class CoreRulesTests(AppFixture app)
         await db.InsertSiteIDs(["9001", "x", "9002"]);
         Assert.Equal(2, await db.CountMissingSites());
         Assert.Equal(["9001", "9002"], (await db.GetSiteIDsToImport()).Split(';'));
+        Assert.Equal("\"9001,9002\"", await db.GetSiteIDsToUpdate());
 
         await db.InsertOrUpdateSites([
             new SiteInformation { StationID = 9001, Name = "Neu", ServicesString = "1", ProductsString = "", PaymentsString = "" },

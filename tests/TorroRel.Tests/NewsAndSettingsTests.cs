@@ -42,6 +42,11 @@ public class NewsAndSettingsTests(AppFixture app)
         Assert.Equal([4, 1, 2, 3, 7, 5, 6], (await db.GetListOfProducts()).OrderBy(p => p.Order).Select(p => p.ID));
         Assert.Equal(8, (await db.GetListOfServices()).Count);
         Assert.Contains(await db.GetListOfPayment(), p => p.ID == 21);
+
+        var products = await db.GetListOfProducts();
+        await db.ReplaceServiceTable(products.Where(p => p.ID != 7).ToList());   // a newer catalogue without LPG
+        try { Assert.DoesNotContain(await db.GetListOfProducts(), p => p.ID == 7); }
+        finally { await db.ReplaceServiceTable(products); }
     }
 
     [Fact]
