@@ -81,7 +81,7 @@ namespace TorroRel.Services
                 {
                     // While an import runs, the local table may be incomplete, so each favourite
                     // is fetched from the server one by one; otherwise it is looked up in memory,
-                    // and an ID with no matching site adds a null entry to the list.
+                    // and an ID with no matching site (e.g. a closed one) is skipped.
                     if (importOngoing)
                     {
                         var site = await _sites_API.GetSiteByID(siteId);
@@ -89,7 +89,11 @@ namespace TorroRel.Services
                             favoritSites.Add(site);
                     }
                     else
-                        favoritSites.Add(_siteCollection.Find(x => x.StationID == siteId));
+                    {
+                        var site = _siteCollection.Find(x => x.StationID == siteId);
+                        if (site != null)
+                            favoritSites.Add(site);
+                    }
                 }
             }
 
@@ -121,7 +125,7 @@ namespace TorroRel.Services
             var site = new SiteInformation();
             if (importOngoing) //Get Data from Server
             {
-                await _sites_API.GetSiteByID(id);
+                return await _sites_API.GetSiteByID(id);
             }
 
             return _siteCollection.Find(x => x.StationID == id);
@@ -190,14 +194,19 @@ namespace TorroRel.Services
             }
 
             // importOngoing switches the read methods to server queries until CheckForSiteUpdates
-            // completes; if it throws, the flag stays true.
+            // completes; if it throws, the flag is still reset and the finish callback fires.
             importOngoing = true;
             onImportIsRunning?.Invoke();
 
-            await CheckForSiteUpdates();
-
-            importOngoing = false;
-            onImportIsFinish?.Invoke();
+            try
+            {
+                await CheckForSiteUpdates();
+            }
+            finally
+            {
+                importOngoing = false;
+                onImportIsFinish?.Invoke();
+            }
 
         }
 
@@ -218,12 +227,15 @@ namespace TorroRel.Services
             if (IdsFetched)
             {
                 bool keepImporting = true;
+                string importedIds = null;
                 // Each pass asks the database for the next batch of IDs still missing and imports
-                // it; the loop ends only when no IDs are left, then applies updates and closures.
+                // it; the loop ends when no IDs are left, or when the last pass left the same batch
+                // missing (the server did not return those sites), then applies updates and
+                // closures.
                 while (keepImporting)
                 {
                     var ids = await _database.GetSiteIDsToImport();
-                    if(String.IsNullOrWhiteSpace(ids))
+                    if(String.IsNullOrWhiteSpace(ids) || ids == importedIds)
                     {
                         await CheckSiteUpdates();
                         // onImportIsFinish fires here and again in CheckForUpdates after this
@@ -240,6 +252,7 @@ namespace TorroRel.Services
 
                     var test = await _sites_API.GetSitesByIDs(ids);
                     await _database.InsertOrUpdateSites(test);
+                    importedIds = ids;
                 }
             }
 

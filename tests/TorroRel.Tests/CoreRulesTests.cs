@@ -28,6 +28,8 @@ public class CoreRulesTests(AppFixture app)
         Assert.Equal("Neu", (await db.GetSiteByID(9001)).Name);
         Assert.Null(await db.GetSiteByID(9999));
         Assert.Equal(1, await db.CountMissingSites());
+        // 9002 is still missing and the server does not send it (closed since): the next import ends all the same.
+        await app.Get<ISiteService>().CheckForUpdates().WaitAsync(TimeSpan.FromSeconds(60));
 
         await db.DeleteSitesByIDs([9001, 9002]);
         Assert.Equal(0, await db.CountMissingSites());

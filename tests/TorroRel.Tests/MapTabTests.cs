@@ -180,6 +180,11 @@ public class MapTabTests(AppFixture app) : IAsyncLifetime
         await AppFixture.Until(() => !list.IsBusy && list.ListOfStations.Count > 0);
         AppFixture.Tap(list.StartNavigationCommand, AppFixture.OnUi(() => list.ListOfStations.Single(s => s.StationID == 102)));
         await AppFixture.Until(() => vm.NavBarIsVisible && vm.CurrentMap.MapElements.Count == 1 && MopupService.Instance.PopupStack.Count == 0);
+
+        var favourites = UserSettings.FavouritSites;
+        UserSettings.FavouritSites = [101, 9003];   // 9003 was closed and deleted since
+        try { Assert.Equal([101], (await app.Get<ISiteService>().GetFavoriteSites()).Select(s => s.StationID)); }
+        finally { UserSettings.FavouritSites = favourites; }
     }
 
     [Fact]
