@@ -157,6 +157,10 @@ public class PayTabTests(AppFixture app) : IAsyncLifetime
         await AppFixture.Until(() => MopupService.Instance.PopupStack.OfType<popTNDpayError>().Any());
         Assert.Equal("Aktuell besteht keine Verbindung zu dieser Station, bitte versuche es später.", app.Get<popTNDpayError_VM>().Message);
         Assert.True(AppFixture.OnUi(() => vm.CurrentView is SelectStation && !vm.NoConnectionToApi));
+
+        Assert.Empty(await app.Get<ITNDPay_API>().GetStationsNearby(AppFixture.Munich, 200, 9276001001230042));   // 451
+        Assert.True(AppFixture.OnUi(() => vm.NoConnectionToApi && vm.ApiErrorMessage == "Der gewählte Radius ist zu groß"));
+        AppFixture.OnUi(() => vm.NoConnectionToApi = false);
     }
 
     [Fact]

@@ -68,6 +68,7 @@ namespace TorroRel.Data.APIs
                 }
                 else
                 {
+                    HandleError(response.StatusCode);
                     return new List<LANTALORStation>();
                 }
             }
