@@ -96,7 +96,7 @@ public class GasStationSmall : BaseViewModel
             {
                 // Entries are separated by '#', each as "highway;distance;connection
                 // number;connection name", e.g. "A9;2.1;55;Exit". Every entry needs four fields.
-                string[] connections = HighwayConnectionsString.Split(['#']);
+                string[] connections = HighwayConnectionsString.Trim('#').Split(['#']);
                 foreach (var c in connections)
                 {
                     var values = c.Split(';');

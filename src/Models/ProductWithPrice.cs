@@ -21,6 +21,8 @@ namespace TorroRel.Models
             {
                 _Price = value;
                 OnPropertyChanged(nameof(Price));
+                OnPropertyChanged(nameof(PriceRaw));
+                OnPropertyChanged(nameof(PriceTenth));
             }
         }
 

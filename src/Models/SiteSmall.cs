@@ -86,9 +86,9 @@ namespace TorroRel.Models
 
         /// <summary>
         /// Parsed from HighwayConnectionsString on every read. Entries are separated by '#' and
-        /// fields by ';', in the order highway, distance, connection number and name. An empty or
-        /// whitespace string gives an empty list. An entry with fewer than four fields throws
-        /// IndexOutOfRangeException.
+        /// fields by ';', in the order highway, distance, connection number and name. Leading and
+        /// trailing '#' are trimmed first. An empty or whitespace string gives an empty list. An
+        /// entry with fewer than four fields throws IndexOutOfRangeException.
         /// </summary>
         [Ignore]
         [JsonIgnore]
@@ -101,7 +101,7 @@ namespace TorroRel.Models
                 {
                     // StringSplitOptions.None keeps empty entries, so text between two adjacent
                     // '#' becomes an entry of its own that must still have four fields.
-                    string[] array = this.HighwayConnectionsString.Split('#', StringSplitOptions.None);
+                    string[] array = this.HighwayConnectionsString.Trim('#').Split('#', StringSplitOptions.None);
                     for (int i = 0; i < array.Length; i++)
                     {
                         string[] array2 = array[i].Split(';');

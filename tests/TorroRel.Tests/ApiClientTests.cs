@@ -1,5 +1,6 @@
 using TorroRel.Data;
 using TorroRel.Data.APIs.Interfaces;
+using TorroRel.Models;
 
 namespace TorroRel.Tests;
 
@@ -16,6 +17,9 @@ public class ApiClientTests(AppFixture app)
 
         var byIds = await api.GetSitesByIDs("101;201");
         Assert.Equal(["LANTALOR München Mitte", "LANTALOR Berlin Alexanderplatz"], byIds.Select(s => s.Name));
+        var highways = (await api.GetSitesByIDs("102")).Single().HighwayConnectionsString;   // "#A9;…#A99;…#"
+        Assert.Equal(["A9", "A99"], new SiteSmall { HighwayConnectionsString = highways }.HighwayConnections.Select(h => h.HighwayNumber));
+        Assert.Equal(["A9", "A99"], new GasStationSmall { HighwayConnectionsString = highways }.HighwayConnections.Select(h => h.HighwayNumber));
 
         var last = UserSettings.LastStationUpdate;
         UserSettings.LastStationUpdate = new DateTime(2025, 11, 1);
@@ -34,6 +38,10 @@ public class ApiClientTests(AppFixture app)
         Assert.Equal("0.000", await api.GetProductPrice(101, 7));
         var diesel = (await api.GetProductWithPricesForStationID(102)).Single(p => p.ID == 4);
         Assert.Equal(("1.67", 9), (diesel.PriceRaw, diesel.PriceTenth));
+        var raised = new List<string>();
+        diesel.PropertyChanged += (_, e) => raised.Add(e.PropertyName);
+        diesel.Price = "1.689";
+        Assert.Equal(["Price", "PriceRaw", "PriceTenth"], raised);
     }
 
     [Fact]
@@ -41,10 +49,15 @@ public class ApiClientTests(AppFixture app)
     {
         var api = app.Get<ICard_API>();
 
-        var card = await api.GetCardByID(1001);
+        var pending = api.GetCardByID(1001);
+        Assert.False(pending.IsCompleted);   // the calling thread is not held while the server answers
+        var card = await pending;
         Assert.Equal("927600 100123 0042", card.Name);
         Assert.Equal("Spedition Huber GmbH", card.Company.Name);
         Assert.Null(await api.GetCardByID(4711));
+        var verifying = api.GetVerificationForCardByID("x", "y");
+        Assert.False(verifying.IsCompleted);
+        Assert.Equal(["Card unknown"], await verifying);
 
         var transactions = await api.GetTransactionsByCardID(1001, 0);
         Assert.Subset(transactions.Select(t => t.ID).ToHashSet(), new HashSet<int> { 5001, 5002, 5003 });

@@ -27,7 +27,7 @@ internal class Card_API : ICard_API
         // parameter.
         var APIstring = $"{card_API}/VerifyCard?CardNumber={Uri.EscapeDataString(CardNumber ?? "")}&CardPin={Uri.EscapeDataString(CardPin ?? "")}";
         client.DefaultRequestHeaders.Add("APIKey", Const.API_Key);
-        var response = client.GetAsync(new Uri(APIstring)).Result;
+        var response = await client.GetAsync(new Uri(APIstring));
         if (response.IsSuccessStatusCode)
         {
             var content = await response.Content.ReadAsStringAsync();
@@ -123,7 +123,7 @@ internal class Card_API : ICard_API
         try
         {
             var APIstring = $"{card_API}/GetByID?id={CardID}";
-            var response = client.GetAsync(new Uri(APIstring)).Result;
+            var response = await client.GetAsync(new Uri(APIstring));
             if (response.IsSuccessStatusCode)
             {
                 var content = await response.Content.ReadAsStringAsync();
