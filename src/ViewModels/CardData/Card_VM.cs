@@ -14,6 +14,7 @@ using TorroRel.Views;
 using TorroRel.Data;
 using Mopups.Services;
 using CommunityToolkit.Mvvm.Input;
+using AsyncAwaitBestPractices;
 
 namespace TorroRel.ViewModels.CardData
 {
@@ -80,7 +81,11 @@ namespace TorroRel.ViewModels.CardData
         public static Action<int> onRestestTransactionList;
 
         [RelayCommand]
-        private async Task RequestCredit() => await MopupService.Instance.PushAsync(new popRequestCredit(_customer_API, CurrentCard.ID));
+        private async Task RequestCredit()
+        {
+            if (this.CurrentCard != null)
+                await MopupService.Instance.PushAsync(new popRequestCredit(_customer_API, CurrentCard.ID));
+        }
 
         [RelayCommand]
         private async Task AddCard() => await _messageService.GetAddCard();
@@ -89,13 +94,25 @@ namespace TorroRel.ViewModels.CardData
         private async Task SelectCard() => await _messageService.GetCardList();
 
         [RelayCommand]
-        private async Task DisableCard() => await _messageService.GetDisableCard(CurrentCard.ID);
+        private async Task DisableCard()
+        {
+            if (this.CurrentCard != null)
+                await _messageService.GetDisableCard(CurrentCard.ID);
+        }
 
         [RelayCommand]
-        private async Task CompanyFeedback() => await _messageService.GetCardContact(CurrentCard.ID);
+        private async Task CompanyFeedback()
+        {
+            if (this.CurrentCard != null)
+                await _messageService.GetCardContact(CurrentCard.ID);
+        }
 
         [RelayCommand]
-        private async Task OpenDeliveryNoteDispatchSettings() => await _messageService.GetDeliveryNoteDispatchSettings(CurrentCard);
+        private async Task OpenDeliveryNoteDispatchSettings()
+        {
+            if (this.CurrentCard != null)
+                await _messageService.GetDeliveryNoteDispatchSettings(CurrentCard);
+        }
 
         [RelayCommand]
         private async Task CallHotline() => await TryCallHotline();
@@ -107,7 +124,11 @@ namespace TorroRel.ViewModels.CardData
         private async Task TNDpayStatus() => await ShowTNDpayStatus();
 
         [RelayCommand]
-        private async Task GetTransactionList() => await _messageService.CallTransactionList(CurrentCard.ID);
+        private async Task GetTransactionList()
+        {
+            if (this.CurrentCard != null)
+                await _messageService.CallTransactionList(CurrentCard.ID);
+        }
 
         [RelayCommand]
         private async Task DeleteCard()
@@ -195,9 +216,12 @@ namespace TorroRel.ViewModels.CardData
             {
                 var listOfCards = await _database.GetlistOfCards();
 
-                // A null result from the database returns inside the try, so IsLoading stays true.
+                // A null result from the database ends the fetch; loading stops first.
                 if (listOfCards is null)
+                {
+                    IsLoading = false;
                     return;
+                }
 
                 ListOfCards = listOfCards.ToList();
                 // An empty stored list raises DeletedLastCard, and no card or transactions are
@@ -237,7 +261,7 @@ namespace TorroRel.ViewModels.CardData
 
 
                         // Mache, wenn Card Prepaid ist
-                        if (CurrentCard.isPrepaid && ListOfCards.First(x => x.ID == CurrentCard.ID).CurrentPrepaidValue < CurrentCard.CurrentPrepaidValue)
+                        if (CurrentCard.isPrepaid && card?.CurrentPrepaidValue < CurrentCard.CurrentPrepaidValue)
                         {
                             onCreditIsCharged?.Invoke();
 
@@ -248,11 +272,11 @@ namespace TorroRel.ViewModels.CardData
                             await _database.InsertOrUpdateCard(CurrentCard);
                         }
 
-                        // CheckTNDpayEligibility is async void and is not awaited, so FetchData
-                        // goes on while the status request is still running. Its exceptions do not
-                        // reach the catch block below, and TNDpayStatusText may still hold the
-                        // previous card's text while the request runs.
-                        CheckTNDpayEligibility();
+                        // CheckTNDpayEligibility is not awaited, so FetchData goes on while the
+                        // status request is still running. Its exceptions do not reach the catch
+                        // block below and are logged instead, and TNDpayStatusText may still hold
+                        // the previous card's text while the request runs.
+                        CheckTNDpayEligibility().SafeFireAndForget(ex => _logger.LogError(ex));
 
                     }
                     catch (Exception ex)
@@ -289,9 +313,9 @@ namespace TorroRel.ViewModels.CardData
                     }
                 }
 
-                // Same self-assignment as above, so the view picks up changes made to the card's
+                // CurrentCard is announced again, so the view picks up changes made to the card's
                 // members during the fetch.
-                CurrentCard = CurrentCard;
+                OnPropertyChanged(nameof(CurrentCard));
             }
             catch (Exception ex)
             {
@@ -303,7 +327,7 @@ namespace TorroRel.ViewModels.CardData
             IsLoading = false;
         }
 
-        private async void CheckTNDpayEligibility()
+        private async Task CheckTNDpayEligibility()
         {
             var status = await _pay_API.GetCardSecurityStatusAsync(CurrentCard.ID);
 
@@ -331,9 +355,9 @@ namespace TorroRel.ViewModels.CardData
                         {
                             CurrentCard.TNDpayIsEnable = true;
                             LantalorPayValidLogo = "tndpaylogo";
-                            // The property is set to its own value to push the changed
+                            // The property is announced again to push the changed
                             // TNDpayIsEnable to the view.
-                            CurrentCard = CurrentCard;
+                            OnPropertyChanged(nameof(CurrentCard));
                             TNDpayStatusText = "Dein Handy ist mit diesem Ausweis verknüpft, Du kannst TNDpay nutzen.";
                         }
                         else if (status.IMEI != identifier)
@@ -404,11 +428,11 @@ namespace TorroRel.ViewModels.CardData
 
                 NoTransactions = ListOfTransactions.Count == 0;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // If loading fails, the first stored card is selected without loading its
-                // transactions.
-                CurrentCard = ListOfCards[0];
+                // If loading fails, the card stays selected and is shown without transactions.
+                await _logger.LogError(ex);
+                NoTransactions = true;
             }
 
             TransactionsLoading = false;
