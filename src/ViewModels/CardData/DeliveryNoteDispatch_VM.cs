@@ -42,10 +42,9 @@ public partial class DeliveryNoteDispatch_VM : ObservableObject
       await Task.Run(() =>
       {
             SelectedCard.EMailAdress = string.Empty;
-            // Reassigning the same instance is what re-raises PropertyChanged for SelectedCard, so
-            // bindings pick up the cleared address; the setter alone on EMailAdress gives no
-            // notice here.
-            SelectedCard = SelectedCard;
+            // PropertyChanged for SelectedCard is raised again, so bindings pick up the cleared
+            // address; the setter alone on EMailAdress gives no notice here.
+            OnPropertyChanged(nameof(SelectedCard));
       });
     }
 
