@@ -43,7 +43,7 @@ public partial class TransactionList_VM : ObservableObject
 	{
 		var transactions = await _card_API.GetTransactionsByCardID(CardID, 0);
 
-		// A null result marks an error and leaves the previous list and IsBusy unchanged.
+		// A null result marks an error and leaves the previous list unchanged.
 		if (transactions == null)
 			TransactionsError = true;
 		else
@@ -59,16 +59,17 @@ public partial class TransactionList_VM : ObservableObject
 			// once instead of on every Add.
 			ListOfTransactions = _transactions;
 			ListOfTransactions = _transactions;
-			IsBusy = false;
 		}
+		IsBusy = false;
 	}
 
 	[RelayCommand]
 	async Task ShowTransactionDetails(Transaction transaction)
 	{
-		// Reads the card again so the popup gets the current e-mail verification state.
+		// Reads the card again so the popup gets the current e-mail verification state; a failed
+		// read counts as not verified.
 		Card card = await _card_API.GetCardByID(CardID);
-		await _popups.GetTransactionDetails(transaction, card.EmailIsVerified);
+		await _popups.GetTransactionDetails(transaction, card?.EmailIsVerified == true);
 	}
 
 	/// <summary>
