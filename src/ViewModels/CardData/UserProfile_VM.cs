@@ -31,9 +31,9 @@ public partial class UserProfile_VM : ObservableObject
 		Card_VM.onFetchDataException += () => CurrentView = _noCard;
 
 
-		// Started without awaiting so construction does not block; CurrentView may therefore be
-		// set off the UI thread.
-		Task.Run(FetchData);
+		// Started through the command without awaiting so construction does not block; it runs on
+		// the constructing (UI) thread, and an error surfaces as the command's.
+		FetchDataCommand.Execute(null);
 	}
 
 	[RelayCommand]
