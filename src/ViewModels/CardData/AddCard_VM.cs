@@ -159,6 +159,7 @@ public partial class AddCard_VM : ObservableObject
         catch (Exception ex)
         {
             await this._logger.LogError(ex);
+            Messages.UnknownError();
         }
     }
 
