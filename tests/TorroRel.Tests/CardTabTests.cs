@@ -85,11 +85,29 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
 
     static T Ui<T>(Func<T> f) => AppFixture.OnUi(f);
 
+    /// <summary>Waits until the TNDpay status message tells the text; it arrives in the background.</summary>
+    Task TNDpayStatus(string text) => AppFixture.Until(async () =>
+    {
+        await AppFixture.CloseAllPopups();
+        await Run(card.TNDpayStatusCommand);
+        return Ui(() => AppFixture.TopPopup<popMessage>().FindByName<Label>("txtText").Text) == text;
+    });
+
     [Fact]
     public async Task J10_ViewCard_NoCardWhenNone_ThenCurrentCardCreditTransactionsAndTNDpayBadge()
     {
         await Run(profile.FetchDataCommand);
         Assert.IsType<NoCard>(Ui(() => profile.CurrentView));
+        // The tab's model, as the app builds it, sets the view it shows on the UI thread.
+        var onUi = new List<bool>();
+        var built = Ui(() =>
+        {
+            var vm = new UserProfile_VM(app.Get<Views.CardData.Card>(), app.Get<TransactionList>(), app.Get<NoCard>(), app.Get<TorroRel.Services.Interfaces.IRepositoryFactory>());
+            vm.PropertyChanged += (_, _) => onUi.Add(HostPlatform.Ui.IsUiThread);
+            return vm;
+        });
+        await AppFixture.Until(() => built.CurrentView is NoCard);
+        Assert.Equal([true], onUi);
 
         await AddBoth();
 
@@ -116,6 +134,16 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
         await db.InsertOrUpdateCard(stored);
         await Run(card.RetryCommand);
         Assert.Equal((1002, "Bäckerei", false), Ui(() => (card.CurrentCard.ID, card.CurrentCard.Name, card.IsLoading)));
+
+        // A selected card the server no longer knows leaves no current card: its buttons do nothing.
+        UserSettings.LastSelectedCard = 9999;
+        await Run(card.RetryCommand);
+        Assert.Null(Ui(() => card.CurrentCard));
+        int shown = HostPlatform.Log.Count;
+        foreach (var command in new[] { card.GetTransactionListCommand, card.OpenDeliveryNoteDispatchSettingsCommand, card.RequestCreditCommand, card.DisableCardCommand, card.CompanyFeedbackCommand })
+            await Run(command);
+        Assert.DoesNotContain(AppFixture.Shown(shown), l => l.StartsWith("[error]"));
+        Assert.Null(AppFixture.TopPopup<Mopups.Pages.PopupPage>());
     }
 
     [Fact]
@@ -265,6 +293,10 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
         Assert.NotNull(AppFixture.TopPopup<TransactionList>());
         await Run(list.BackCommand);
         Assert.Null(AppFixture.TopPopup<TransactionList>());
+
+        // Transactions of a card the server does not answer for: the error shows and the list stops its busy sign.
+        await Ui(() => list.Setup(9999));
+        Assert.Equal((true, false), Ui(() => (list.TransactionsError, list.IsBusy)));
     }
 
     [Fact]
@@ -285,6 +317,10 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
 
         vm = await Open<DeliveryNoteDispatchSettings, DeliveryNoteDispatch_VM>(card.OpenDeliveryNoteDispatchSettingsCommand);
         Assert.False(Ui(() => vm.ShowConfirmation));
+        var entry = Ui(() => ((IVisualTreeElement)AppFixture.TopPopup<DeliveryNoteDispatchSettings>()).GetVisualTreeDescendants().OfType<Entry>().Single());
+        AppFixture.OnUi(() => entry.Text = "anna@baeckerei-schmidt.example");
+        await Run(vm.DeleteAdressCommand);
+        Assert.Equal(("", ""), Ui(() => (vm.SelectedCard.EMailAdress, entry.Text)));
         AppFixture.OnUi(() => vm.SelectedCard.EMailAdress = "");
         await Run(vm.ChangeEMailAdressCommand);
         Assert.Null(AppFixture.TopPopup<DeliveryNoteDispatchSettings>());
@@ -347,6 +383,13 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
             return text != null;
         });
         Assert.Equal("Dein Handy ist mit diesem Ausweis verknüpft, Du kannst TNDpay nutzen.", text);
+
+        // A prepaid card still selected but no longer stored is checked too.
+        await Add("300543", "9", "2468");
+        await TNDpayStatus("Für diesen Ausweis ist TNDpay gesperrt. Melde Dich bitte bei Deinem Kartenherausgeber.");
+        UserSettings.LastSelectedCard = 1002;
+        await Run(card.RetryCommand);
+        await TNDpayStatus(text);
     }
 
     /// <summary>Runs last of this class: the backend keeps card 1002 blocked for the rest of the run.</summary>
