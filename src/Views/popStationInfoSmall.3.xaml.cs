@@ -109,8 +109,10 @@ public partial class popStationInfoSmall : Mopups.Pages.PopupPage
             }
         };
 
-        // Both layouts sit in the same grid cell and are drawn on top of each other, with the
-        // offline one added first. Only the offline layout has a visibility binding here.
+        stationLayout.SetBinding(VisualElement.IsVisibleProperty, "NoConnection", converter: new Helper.InverseBoolConverter());
+
+        // Both layouts sit in the same grid cell, with the offline one added first; only one of
+        // them is visible at a time.
         return new Grid { Children = { offlineLayout, stationLayout } };
     }
 }

@@ -21,7 +21,7 @@ public partial class popStationInfoSmall : PopupPage
 		_vm = vm;
 		BackgroundClicked += (s, o) =>
 		{
-			onStationInformationIsOpend?.Invoke();
+			onStationInformationIsClosed?.Invoke();
 		};
 	}
 
