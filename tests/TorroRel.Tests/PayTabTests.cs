@@ -177,6 +177,7 @@ public class PayTabTests(AppFixture app) : IAsyncLifetime
         Assert.False(UserSettings.PendingTransaction);
 
         await NewView<PrepareTNDpayFuel>(vm.SelectStationCommand, 101);
+        Assert.Single(Pay_VM.onPumpSelected.GetInvocationList(), d => d.Target is PrepareTNDpayFuel); // earlier views left
         await PrepareStart(2);
         await StartAndCancel();
     }
@@ -239,6 +240,7 @@ public class PayTabTests(AppFixture app) : IAsyncLifetime
         await StartAndCancel();
 
         await NewView<PrepareTNDpayPower>(vm.SelectStationCommand, 104);
+        Assert.Single(Pay_VM.onEvseSelected.GetInvocationList(), d => d.Target is PrepareTNDpayPower); // earlier views left
         await PrepareStart("DE*LTR*E104*1");
         await Step(vm.StartTransactionCommand, null, "frmTransactionCommunication");
         HostPlatform.Ui.Invoke(() => Home_VM.onPayTapped()); // the pay tab opened again while it charges

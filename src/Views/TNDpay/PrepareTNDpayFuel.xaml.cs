@@ -9,7 +9,7 @@ public partial class PrepareTNDpayFuel : ContentView
 {
 	/// <summary>
 	/// Frames start hidden and are revealed in order; the constructor subscribes to static Pay_VM
-	/// events, so each instance stays attached until they are removed.
+	/// events, which the view leaves when Pay_VM replaces it with the next payment's view.
 	/// </summary>
 	public PrepareTNDpayFuel()
 	{
@@ -32,6 +32,18 @@ public partial class PrepareTNDpayFuel : ContentView
 
         Pay_VM.onFieldEdited += EditField;
         Pay_VM.onMissingContent += ShowMissingContentFrame;
+        ParentChanged += (s, e) =>
+        {
+            if (Parent != null) return;
+            Pay_VM.onPumpSelected -= PumpSelected;
+            Pay_VM.onFuelSelected -= FuelSelected;
+            Pay_VM.onMileageSelected -= MileageSelected;
+            Pay_VM.onAdditionalInfoSelected -= AdditionalInfoSelected;
+            Pay_VM.onPinSelected -= PinSelected;
+            Pay_VM.onStartSelected -= StartSelected;
+            Pay_VM.onFieldEdited -= EditField;
+            Pay_VM.onMissingContent -= ShowMissingContentFrame;
+        };
     }
 
     /// <summary>

@@ -16,8 +16,8 @@ public partial class PrepareTNDpayPower : ContentView
         // block construction; the frame is touched only through the main thread.
         Task.Run(AddPumpView);
 
-        // Handlers are static subscriptions on Pay_VM, so every constructed instance stays
-        // subscribed and reacts to the same events.
+        // Handlers are static subscriptions on Pay_VM; Pay_VM builds a new view for each payment,
+        // so the view it replaces (taken off the screen) leaves them.
         Pay_VM.onEvseSelected += EvseSelected;
         Pay_VM.onMileageSelected += MileageSelected;
         Pay_VM.onAdditionalInfoSelected += AdditionalInfoSelected;
@@ -25,6 +25,17 @@ public partial class PrepareTNDpayPower : ContentView
         Pay_VM.onStartSelected += StartSelected;
         Pay_VM.onFieldEdited += EditField;
         Pay_VM.onMissingContent += ShowMissingContentFrame;
+        ParentChanged += (s, e) =>
+        {
+            if (Parent != null) return;
+            Pay_VM.onEvseSelected -= EvseSelected;
+            Pay_VM.onMileageSelected -= MileageSelected;
+            Pay_VM.onAdditionalInfoSelected -= AdditionalInfoSelected;
+            Pay_VM.onPinSelected -= PinSelected;
+            Pay_VM.onStartSelected -= StartSelected;
+            Pay_VM.onFieldEdited -= EditField;
+            Pay_VM.onMissingContent -= ShowMissingContentFrame;
+        };
     }
 
     private void StackMain_ChildAdded(object sender, ElementEventArgs e)
