@@ -244,7 +244,8 @@ namespace TorroRel.Helper
 
                 var now = DateTime.Now.TimeOfDay;
                 // Strict comparisons: exactly at the opening or closing minute counts as closed.
-                // Hours spanning midnight, such as "22:00-06:00", are never reported as open.
+                // Hours spanning midnight, such as "22:00-06:00", are open after the start or
+                // before the end.
                 if (now > startOpenTime)
                 {
                     // An end of 00:00 means open until midnight, e.g. "06:00-00:00" is open from
@@ -253,12 +254,12 @@ namespace TorroRel.Helper
                     {
                         endOpenTime = new TimeSpan(24, 0, 0);
                     }
-                    if (now < endOpenTime)
+                    if (now < endOpenTime || endOpenTime < startOpenTime)
                     {
                         return true;
                     }
                 }
-                return false;
+                return endOpenTime < startOpenTime && now < endOpenTime;
             }
             catch (Exception ex)
             {
@@ -287,14 +288,16 @@ namespace TorroRel.Helper
                 TimeSpan endOpenTime = TimeSpan.Parse(times.Split('-')[1].Trim());
 
                 var now = DateTime.Now.TimeOfDay;
+                // An end not after the start spans midnight ("22:00-06:00", "06:00-00:00", and
+                // "00:00-00:00" around the clock): open after the start or before the end.
                 if (now > startOpenTime)
                 {
-                    if (now < endOpenTime)
+                    if (now < endOpenTime || endOpenTime <= startOpenTime)
                     {
                         return true;
                     }
                 }
-                return false;
+                return endOpenTime <= startOpenTime && now < endOpenTime;
             }
             catch (Exception ex)
             {
@@ -417,7 +420,8 @@ namespace TorroRel.Helper
 
         /// <summary>
         /// Compares numerically part by part, so "1.10" is newer than "1.9". Extra trailing parts
-        /// are ignored: "1.2.1" against "1.2" gives false. Non-numeric parts throw.
+        /// count only when not zero: "1.2.1" against "1.2" gives true, "1.2.0" false. Non-numeric
+        /// parts throw.
         /// </summary>
         public bool LiveVersionIsNewer(string liveVersion, string localVersion)
         {
@@ -436,7 +440,7 @@ namespace TorroRel.Helper
                 }
             }
 
-            return false;
+            return liveVersionParts.Skip(localVersionParts.Length).Any(x => x > 0);
         }
     }
 

@@ -31,9 +31,10 @@ namespace TorroRel.Helper
         {
             if (value != null)
             {
-                // Keeps two digits after the dot, so "1.789" gives "1.78". Without a dot, IndexOf
-                // returns -1 and only the first two characters come back.
-                return value.ToString().Substring(0, value.ToString().IndexOf('.') + 3);
+                // Keeps up to two digits after the dot, so "1.789" gives "1.78" and "1.8" stays
+                // "1.8". Without a dot, IndexOf returns -1 and at most the first two characters
+                // come back.
+                return value.ToString().Substring(0, Math.Min(value.ToString().Length, value.ToString().IndexOf('.') + 3));
             }
             else
             {
@@ -53,8 +54,8 @@ namespace TorroRel.Helper
         {
             if (value != null)
             {
-                // Returns the rest after two decimals, so "1.789" gives "9".
-                return value.ToString().Substring(value.ToString().IndexOf('.') + 3);
+                // Returns the rest after two decimals, so "1.789" gives "9" and "1.8" gives "".
+                return value.ToString().Substring(Math.Min(value.ToString().Length, value.ToString().IndexOf('.') + 3));
             }
             else
             {

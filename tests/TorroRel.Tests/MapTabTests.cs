@@ -164,6 +164,7 @@ public class MapTabTests(AppFixture app) : IAsyncLifetime
         var screen = Screen();
         Assert.Contains("text \"LANTALOR München Mitte\"", screen);
         Assert.Contains("text \"1.78\"", screen);
+        Assert.Equal(("1.8", ""), (new Helper.PriceConverter().Convert("1.8", null, null, null), new Helper.PriceConverterTenth().Convert("1.8", null, null, null)));
         Assert.Contains("text \"A9\"", screen);   // highway item of the Autohof
 
         var mitte = AppFixture.OnUi(() => list.ListOfStations.Single(s => s.StationID == 101));
@@ -195,15 +196,16 @@ public class MapTabTests(AppFixture app) : IAsyncLifetime
         foreach (var text in new[] { "LANTALOR München Mitte", "Sonnenstraße 12", "80331 München", "JETZT GEÖFFNET", "Super E5", "1.789 €" })
             Assert.Contains($"text \"{text}\"", screen);
         Assert.Contains("button \"STATIONSINFO\"", screen);
+        Assert.True(app.Get<Helper.IHelperClass>().isOpen(Enumerable.Repeat("00:00-00:00", 7).ToList())); // around the clock
 
-        // A tap outside (the host's "tap 0") closes it and tells the map, which then ignores that tap.
+        // A tap outside (the host's "tap 0") closes it and tells the map that it closed.
         int told = 0;
         Action tell = () => told++;
-        popStationInfoSmall.onStationInformationIsOpend += tell;
+        popStationInfoSmall.onStationInformationIsClosed += tell;
         var host = new Screen(app.Window);
         host.Render();
         host.Do("tap 0");
-        popStationInfoSmall.onStationInformationIsOpend -= tell;
+        popStationInfoSmall.onStationInformationIsClosed -= tell;
         await AppFixture.Until(() => MopupService.Instance.PopupStack.Count == 0);
         Assert.Equal(1, told);
 

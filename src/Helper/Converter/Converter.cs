@@ -63,14 +63,14 @@ namespace TorroRel.Helper.Converter
                         // The pin turns gray when every charge point is in the unknown state; All
                         // is also true for an empty list.
                         if (site.ChargePoints.All(x => x.State == EvseState.unknown)) pin.EvseStatus = "gray";
-                        // EvseStatus is read as "busy/free"; a missing '/' or a non-number throws
-                        // and ends in the catch above.
-                        int evseBusy = int.Parse(site.EvseStatus.Split('/')[0]);
-                        int evseFree = int.Parse(site.EvseStatus.Split('/')[1]);
+                        // EvseStatus is read as "free / total", as the map and the list write it;
+                        // a missing '/' or a non-number throws and ends in the catch above.
+                        int evseFree = int.Parse(site.EvseStatus.Split('/')[0]);
+                        int evseTotal = int.Parse(site.EvseStatus.Split('/')[1]);
 
-                        // This runs after the gray check, so when the busy count is zero the pin
-                        // ends up red even if it was gray.
-                        if (evseBusy == 0) pin.EvseStatus = "red";
+                        // This runs after the gray check, so when no point is free the pin ends
+                        // up red even if it was gray.
+                        if (evseFree == 0) pin.EvseStatus = "red";
                     }
                 }
                 catch (Exception) { }
