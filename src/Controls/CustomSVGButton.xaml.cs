@@ -108,5 +108,7 @@ public partial class CustomSVGButton : ContentView
             paint.ColorFilter = SKColorFilter.CreateBlendMode(SKColors.Red, SKBlendMode.SrcIn);
         }
         canvas.DrawPicture(svg.Picture, paint);
+        paint.Dispose();
+        svg.Picture.Dispose();
     }
 }

@@ -15,7 +15,7 @@ namespace TorroRel.Platforms.Android;
 public class MainActivity : MauiAppCompatActivity
 {
     /// <summary>
-    /// Back only closes the top popup, and the base handler is never called here.
+    /// Back closes the top popup; with none open, the base handler goes back as usual.
     /// </summary>
     public override void OnBackPressed()
     {
@@ -24,5 +24,6 @@ public class MainActivity : MauiAppCompatActivity
             MopupService.Instance.PopAsync(true);
             return;
         }
+        base.OnBackPressed();
     }
 }
