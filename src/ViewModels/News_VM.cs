@@ -150,6 +150,7 @@ namespace TorroRel.ViewModels
                         IsLoading = false;
                         return;
                     }
+                    NoNews = false;
 
                     // The targets are concatenated with no separator, so targets 1 and 23 give
                     // "123", the same as 12 and 3.

@@ -96,9 +96,10 @@ public partial class popSelectFavoriteProduct_VM : ObservableObject
 
     public void Setup()
     {
-        // Blocks the calling thread until loading finishes; load errors are logged inside GetData,
-        // not thrown here.
-        GetData()
+        // Blocks the calling thread until loading finishes; the load runs on a pool thread, so its
+        // awaits do not wait for a blocked UI thread. Load errors are logged inside GetData, not
+        // thrown here.
+        Task.Run(GetData)
         .Wait();
     }
 

@@ -52,6 +52,17 @@ public sealed class AppFixture : IAsyncLifetime
 
     public static T OnUi<T>(Func<T> func) => HostPlatform.Ui.Invoke(func);
 
+    /// <summary>Forgets the catalogue lists the database keeps in memory, as a reset leaves them: the next read awaits the file.</summary>
+    public void ForgetCatalogue()
+    {
+        foreach (var f in typeof(TorroRel.Data.Database).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Where(f => f.Name.StartsWith("ListOf")))
+            f.SetValue(Get<TorroRel.Data.IDatabase>(), Activator.CreateInstance(f.FieldType));
+    }
+
+    /// <summary>Taps as Tap does, but fails instead of hanging when the UI thread stays blocked.</summary>
+    public static void TapWithin(int seconds, System.Windows.Input.ICommand command, object parameter = null) =>
+        Xunit.Assert.True(Task.Run(() => Tap(command, parameter)).Wait(seconds * 1000), "the UI thread stayed blocked");
+
     /// <summary>Runs a command as a tap would, on the UI thread, and waits until the UI settles.</summary>
     public static void Tap(System.Windows.Input.ICommand command, object parameter = null)
     {

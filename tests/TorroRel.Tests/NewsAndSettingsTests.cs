@@ -136,7 +136,8 @@ public class NewsAndSettingsTests(AppFixture app)
     public async Task FavouriteProduct_IsChosenInItsPopup_AndRemovingItShowsNoFavourite()
     {
         var before = UserSettings.FavoriteProduct;
-        AppFixture.Tap(settings.SetFavoriteProductCommand);
+        app.ForgetCatalogue();  // the popup loads the products while the UI thread waits
+        AppFixture.TapWithin(15, settings.SetFavoriteProductCommand);
         var pick = (popSelectFavoriteProduct_VM)AppFixture.TopPopup<popSelectFavoriteProduct>().BindingContext;
         Assert.DoesNotContain(pick.ListOfProducts, p => p.ID is 9 or 12 or 16);
 
