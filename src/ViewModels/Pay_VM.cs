@@ -259,9 +259,9 @@ namespace TorroRel.ViewModels
                 #region Tankvorgang
                 else
                 {
-                    // Only Tokheim terminals set NeedPin. The flag is never reset here, so it
-                    // stays true when another station is selected later.
-                    if (SelectedStation.terminalType == TerminalType.Tokheim) NeedPin = true;
+                    // Only Tokheim terminals need a PIN; each fuel station selection sets the
+                    // flag again.
+                    NeedPin = SelectedStation.terminalType == TerminalType.Tokheim;
 
                     ListOfPumps = new ObservableCollection<LANTALORPump>();
                     foreach (var pump in SelectedStation.pumps.OrderBy(x => x.pumpID))
@@ -594,6 +594,7 @@ namespace TorroRel.ViewModels
                             break;
                         default:
                             await Messages.TransactionFailed(_TransactionID);
+                            IsCommunicating = false;
                             break;
                     }
                 }
@@ -621,7 +622,7 @@ namespace TorroRel.ViewModels
             catch (Exception ex)
             {
                 await _logger.LogError(ex);
-                IsCommunicating = true;
+                IsCommunicating = false;
                 Messages.UnknownError();
             }
         }
@@ -688,13 +689,12 @@ namespace TorroRel.ViewModels
                 {
                     var selectedCard = await _card_API.GetCardByID(UserSettings.DefaultTNDpayCard);
                     SelectedCard = selectedCard;
+                    await GetData();
                 }
-                // GetData also runs after the default was dropped. In that case SelectedCard is
-                // still the empty Card set in PayTapped.
-                await GetData();
 
             }
-            else
+            // A dropped default card leads to the card list below, as having none does.
+            if (UserSettings.DefaultTNDpayCard == 0)
             {
                 var count = cardsFromDB.Where(x => x.isLocked == false).Count();
                 // count cannot be below 0. When the card list is empty, IsLoading stays true on

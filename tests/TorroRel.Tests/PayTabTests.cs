@@ -102,6 +102,7 @@ public class PayTabTests(AppFixture app) : IAsyncLifetime
     [Fact]
     public async Task J22_PayLogo_OpensTheTab_WithTheStoredCards_DefaultCard_AddAndRequestCard()
     {
+        UserSettings.DefaultTNDpayCard = 4242;  // a default card no longer stored: the card list shows
         HostPlatform.Ui.Invoke(() => app.Window.Page.FindByName<TabButton>("logo").Tap());
         await AppFixture.Until(() => vm.NoDefaultCard && vm.ListOfCards?.Count > 0);
 
@@ -145,6 +146,10 @@ public class PayTabTests(AppFixture app) : IAsyncLifetime
         var listed = vm.StationList[0].distance;
         await NewView<PrepareTNDpayFuel>(vm.SelectStationCommand, 101);
         Assert.Equal(listed, vm.SelectedStation.distance);
+        await NewView<PrepareTNDpayFuel>(vm.SelectStationCommand, 201);  // a Tokheim terminal needs the PIN, the next one not
+        Assert.True(vm.NeedPin);
+        await NewView<PrepareTNDpayFuel>(vm.SelectStationCommand, 101);
+        Assert.False(vm.NeedPin);
 
         HostPlatform.Options.Location = new Location(53.55, 9.99); // Hamburg: nothing within 50 km
         try
@@ -218,12 +223,33 @@ public class PayTabTests(AppFixture app) : IAsyncLifetime
         await AppFixture.Until(() => Shows("frmSelectPin") && !Shows("frmStart"));
         Assert.Contains("[toast] Falscher PIN", AppFixture.Shown(shown));
         Assert.False(vm.IsCommunicating);
+
+        // A PIN that is no number, and a start the service refuses with its own text, leave the fields editable too.
+        foreach (var (pin, mileage, toast) in new[] { ("47a1", "121000", "Ups, da hat was nicht funktioniert..."), ("4711", "0", "MILEAGE MISSING") })
+        {
+            Type("entPin", pin);
+            Type("entMileage", mileage);
+            await Step(vm.SelectPinCommand, null, "frmStart");
+            shown = HostPlatform.Log.Count;
+            AppFixture.Tap(vm.StartTransactionCommand);
+            await AppFixture.Until(() => AppFixture.Shown(shown).Contains("[toast] " + toast) && !vm.IsCommunicating);
+        }
     }
 
     [Fact]
     public async Task J26_Charging_InEmobilityMode_StartsPollsStops_AndTheActiveProcessIsShown()
     {
         UserSettings.IsEmobility = true;
+        // The first status request finds nothing (an id the service does not know yet): the observer waits for one.
+        var active = app.Get<ActiveChargingProcess_VM>();
+        UserSettings.PendingTransactionID = "not known yet";
+        var observing = active.StartObserver();
+        await Task.Delay(300);
+        Assert.False(observing.IsFaulted);
+        UserSettings.PendingTransactionID = (await app.Get<ITNDPay_API>().StartTNDpayPower(1001, "DE*LTR*E104*1")).Item2;
+        await observing.WaitAsync(TimeSpan.FromSeconds(30));
+        Assert.StartsWith("Ladevorgang ist abgeschlossen", active.StatusText);
+
         await NewView<SelectStation>(vm.SelectCardCommand, 1001);
         Assert.Equal([104], vm.StationList.Select(s => s.stationID));
         await NewView<PrepareTNDpayPower>(vm.SelectStationCommand, 104);
@@ -242,7 +268,6 @@ public class PayTabTests(AppFixture app) : IAsyncLifetime
         await PrepareStart("DE*LTR*E104*1");
         await Step(vm.StartTransactionCommand, null, "frmTransactionCommunication");
         HostPlatform.Ui.Invoke(() => Home_VM.onPayTapped()); // the pay tab opened again while it charges
-        var active = app.Get<ActiveChargingProcess_VM>();
         await AppFixture.Until(() => vm.CurrentView is ActiveChargingProcess && active.StatusText?.StartsWith("Ladevorgang ist abgeschlossen") == true, 30);
         await AppFixture.Until(() => vm.Status == "Tankvorgang abgeschlossen", 30);
         AppFixture.Tap(active.OkCommand);

@@ -54,6 +54,9 @@ namespace TorroRel.ViewModels.TNDpay
         public async Task StartObserver()
         {
             IsIncomplete = true;
+            // Starts from an empty state, so a first fetch that returns null is read as still
+            // running, not as the end of an earlier process.
+            TransactionState = new TransactionState();
             while (IsIncomplete)
             {
                 // This fetch keeps the previous state when the API returns null, so the switch
