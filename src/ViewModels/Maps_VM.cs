@@ -701,6 +701,7 @@ public partial class Maps_VM : ObservableObject
         }
         catch (Exception ex)
         {
+            IsFetchingPosition = false;
             await NoGPS();
             return false;
         }
@@ -725,7 +726,7 @@ public partial class Maps_VM : ObservableObject
             }
             // The route runs from the last known position to the target through the waypoints in
             // the order they were added.
-            var route = _sites_API.GetRoute(new(UserLocation.Latitude, UserLocation.Longitude), new(CurrentTargetLocation.Latitude, CurrentTargetLocation.Longitude), ListOfWaypoints).Result;
+            var route = await _sites_API.GetRoute(new(UserLocation.Latitude, UserLocation.Longitude), new(CurrentTargetLocation.Latitude, CurrentTargetLocation.Longitude), ListOfWaypoints);
             await DrawRoute(route);
             await _logger.TrackEvent("CalculateNavigation");
         }
@@ -891,7 +892,7 @@ public partial class Maps_VM : ObservableObject
             {
                 UserSettings.RouteStations = e.Sites.ToList();
             }
-            StationsAtRoute = e.Sites.Count;
+            StationsAtRoute = e.Sites?.Count ?? 0;
             NavBarIsVisible = true;
             // Everything on the map is cleared first so pins and lines from the nearby view or an
             // earlier route do not remain.

@@ -74,9 +74,9 @@ public partial class SOS_VM : ObservableObject
 #if ANDROID
             PermissionStatus status = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
 
-            // The permission request runs only when the status is not Unknown; the request must
-            // run on the main thread.
-            if (status != PermissionStatus.Unknown)
+            // The permission is requested only when it is not granted yet; the request must run
+            // on the main thread.
+            if (status != PermissionStatus.Granted)
             {
                 await MainThread.InvokeOnMainThreadAsync(async () =>
                 {

@@ -52,8 +52,8 @@ public partial class StationList_VM : ObservableObject
     }
 
     /// <summary>
-    /// Runs before the new value is stored. Setting the flag inside ShowFavs or LoadFavorites also
-    /// triggers this handler, so the favourite check and the data load can run from both places.
+    /// Runs before the new value is stored. The switch and ShowFavs set the flag; this handler does
+    /// the favourite check and starts the data load.
     /// </summary>
     partial void OnIsShowingFavsChanging(bool value)
     {
@@ -129,13 +129,11 @@ public partial class StationList_VM : ObservableObject
                 }
                 NoFaves = false;
                 IsBusy = true;
-                await LoadFavorites();
             }
             else
             {
                 NoFaves = false;
                 IsShowingFavs = false;
-                Task.Run(()=>FetchLiveData(SitesOnMap)).IgnoreAwait();
             }
         }
         catch (Exception ex)

@@ -170,7 +170,7 @@ namespace TorroRel.ViewModels
             }
         }
 
-        private async void PreloadStation()
+        private async Task PreloadStation()
         {
             if (_location != null && SelectedStation != null)
             {

@@ -239,7 +239,7 @@ public partial class popStationInfo_VM : ObservableObject
 		if (UserSettings.IsEmobility)
 		{
 			// Only added while the user is in e-mobility mode.
-			uri += "&structure=2";
+			uri += "?structure=2";
 		}
 
 		var request = new ShareTextRequest
@@ -289,8 +289,8 @@ public partial class popStationInfo_VM : ObservableObject
 
 			// Station must be set before the loaders below, since they all read it.
 			Station = retVal;
-			// FetchNews is async void, so this await returns at its first await and the news may
-			// arrive after Setup has finished.
+			// The news and the data are both loaded before Setup returns; a failure of either ends
+			// in the catch below.
 			await Task.Run(FetchNews);
 			await Task.Run(GetDataAsync);
 			ConvertOpeningTimes();
@@ -461,19 +461,19 @@ public partial class popStationInfo_VM : ObservableObject
 		IsFavourit = IsFavourit;
 	}
 
-	async void FetchNews()
+	async Task FetchNews()
 	{
 		var tempApi = new News_API();
 
 		var tempList = new ObservableCollection<News>();
 
-		foreach (var news in await tempApi.GetNewsForStation(Station.StationID))
+		foreach (var news in await tempApi.GetNewsForStation(Station.StationID) ?? [])
 		{
 			tempList.Add(news);
 		}
 		ListOfNews = tempList;
 
-		if (ListOfNews == null)
+		if (ListOfNews.Count == 0)
 		{
 			HasNews = false;
 			return;

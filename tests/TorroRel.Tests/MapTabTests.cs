@@ -166,6 +166,18 @@ public class MapTabTests(AppFixture app) : IAsyncLifetime
         Assert.Contains("text \"1.78\"", screen);
         Assert.Contains("text \"A9\"", screen);   // highway item of the Autohof
 
+        // The favourites command shows each saved favourite once, and switched off each site in view once.
+        var favs = UserSettings.FavouritSites;
+        UserSettings.FavouritSites = [101, 103];
+        foreach (var expected in new List<int>[] { [101, 103], [101, 102, 103] })
+        {
+            AppFixture.Tap(list.ShowFavsCommand);
+            await Task.Delay(1000);
+            await AppFixture.Until(() => !list.IsBusy);
+            Assert.Equal(expected, Order().Order());
+        }
+        UserSettings.FavouritSites = favs;
+
         var mitte = AppFixture.OnUi(() => list.ListOfStations.Single(s => s.StationID == 101));
         AppFixture.Tap(list.ClickStationCommand, mitte);
         await AppFixture.Until(() => MopupService.Instance.PopupStack.LastOrDefault() is popStationInfo);
@@ -178,7 +190,8 @@ public class MapTabTests(AppFixture app) : IAsyncLifetime
         AppFixture.Tap(vm.cmdOpenList);
         list = (StationList_VM)AppFixture.TopPopup<StationList>().BindingContext;
         await AppFixture.Until(() => !list.IsBusy && list.ListOfStations.Count > 0);
-        AppFixture.Tap(list.StartNavigationCommand, AppFixture.OnUi(() => list.ListOfStations.Single(s => s.StationID == 102)));
+        app.ForgetCatalogue();  // the route reads the catalogue first; the UI thread must not wait for it
+        AppFixture.TapWithin(15, list.StartNavigationCommand, AppFixture.OnUi(() => list.ListOfStations.Single(s => s.StationID == 102)));
         await AppFixture.Until(() => vm.NavBarIsVisible && vm.CurrentMap.MapElements.Count == 1 && MopupService.Instance.PopupStack.Count == 0);
     }
 
@@ -244,6 +257,12 @@ public class MapTabTests(AppFixture app) : IAsyncLifetime
         AppFixture.Tap(details.ChangeHeaderTemplateCommand, "1");
         await AppFixture.Until(() => Screen().Contains("text \"Neue Schnelllader in Schwabing\""));
         await AppFixture.Until(() => details.StationImageLocation.EndsWith("/Images/Stations/104.png"));
+
+        var mode = UserSettings.IsEmobility;
+        UserSettings.IsEmobility = true;  // in charging mode the shared link asks for the charging site
+        AppFixture.Tap(details.ShareStationCommand);
+        UserSettings.IsEmobility = mode;
+        Assert.EndsWith("| https://www.fuelinfo.example/Site/104?structure=2", AppFixture.Shown(since).Last(l => l.StartsWith("[share]")));
     }
 
     [Fact]
@@ -274,6 +293,11 @@ public class MapTabTests(AppFixture app) : IAsyncLifetime
         AppFixture.Tap(vm.cmdStartNavigation);
         await AppFixture.Until(() => AppFixture.Shown(since).Contains(
             "[open] https://www.google.com/maps/dir/?api=1&origin=48.137,11.575&destination=48.3538,11.7861&waypoints=48.212,11.617"));
+
+        // A route that comes back without a site list is drawn all the same.
+        var noSites = new TorroRel.Models.ApiResponses.Routing.CalculatedRoute { Polylines = "_p~iF~ps|U_ulLnnqC" };
+        await AppFixture.OnUi(() => (Task)typeof(Maps_VM).GetMethod("DrawRoute", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(vm, [noSites]));
+        Assert.Equal((0, 2), AppFixture.OnUi(() => (vm.StationsAtRoute, ((Polyline)vm.CurrentMap.MapElements.Single()).Geopath.Count)));
 
         AppFixture.Tap(vm.cmdClearRoute);
         await AppFixture.Until(() => !vm.NavBarIsVisible && vm.CurrentMap.MapElements.Count == 0 && vm.CurrentMap.Pins.Any(p => p.Label == "103"));
