@@ -825,7 +825,7 @@ public partial class Maps_VM : ObservableObject
 
                     if (UserSettings.IsEmobility)
                     {
-                        customPin.ImageSource = station.EvseStatus switch
+                        customPin.ImageSource = customPin.EvseStatus switch
                         {
                             "gray" => "epin_gray",
                             "red" => "epin_red",

@@ -415,9 +415,8 @@ public class Sites_API : ISites_API
     }
 
     /// <summary>
-    /// Gives an empty CalculatedRoute when the request fails, times out or reports no success,
-    /// because errors inside the task are swallowed. Gives null only if something outside the task
-    /// throws.
+    /// Gives null when the request fails, times out or reports no success (errors inside the task
+    /// are swallowed), or when something outside the task throws.
     /// </summary>
     public async Task<CalculatedRoute?> GetRoute(Location StartPosition, Location TargetPosition,
         List<Location>? Waypoints)
@@ -497,7 +496,7 @@ public class Sites_API : ISites_API
 
         try
         {
-            calculatedRoute = new CalculatedRoute();
+            calculatedRoute = null;
 
             await Task.Run(async delegate
             {
@@ -506,7 +505,7 @@ public class Sites_API : ISites_API
                     using var httpClient = clientFactory.CreateClient();
                     httpClient.DefaultRequestHeaders.Add("APIKey", Const.API_Key);
                     // Routing gets 30 seconds. A timeout surfaces as TaskCanceledException and
-                    // leaves the empty route in place.
+                    // leaves the route null.
                     httpClient.Timeout = TimeSpan.FromSeconds(30.0);
                     HttpResponseMessage response = await httpClient.GetAsync(new Uri(APIstring));
                     if (response.IsSuccessStatusCode)
