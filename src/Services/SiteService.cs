@@ -250,8 +250,8 @@ namespace TorroRel.Services
                         break;
                     }
 
-                    var test = await _sites_API.GetSitesByIDs(ids);
-                    await _database.InsertOrUpdateSites(test);
+                    var sites = await _sites_API.GetSitesByIDs(ids);
+                    await _database.InsertOrUpdateSites(sites);
                     importedIds = ids;
                 }
             }

@@ -22,10 +22,10 @@ internal class Google_API : IGoogle_API
         {
             var content = await response.Content.ReadAsStringAsync();
 
-            var test = JsonConvert.DeserializeObject<AutoCompleteAnswer>(content);
+            var answer = JsonConvert.DeserializeObject<AutoCompleteAnswer>(content);
 
             // A missing predictions array throws here, and nothing in this method catches it.
-            foreach (var s in test.predictions) result.Add(s.description);
+            foreach (var s in answer.predictions) result.Add(s.description);
 
             return result;
         }

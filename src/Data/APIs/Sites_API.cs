@@ -87,11 +87,11 @@ public class Sites_API : ISites_API
     {
         var result = new List<SiteInformation>();
 
-        int station = 1;
+        int structureFilter = 1;
         if (UserSettings.IsEmobility)
-            station = 2;
+            structureFilter = 2;
 
-        string url = $"{sitesAPI}/GetSitesByIDs?structureFilter={station}&ids={Ids}";
+        string url = $"{sitesAPI}/GetSitesByIDs?structureFilter={structureFilter}&ids={Ids}";
 
         using HttpClient httpClient = clientFactory.CreateClient();
         httpClient.DefaultRequestHeaders.Add("APIKey", Const.API_Key);
@@ -461,9 +461,9 @@ public class Sites_API : ISites_API
         if (LocalProducts.Any((Product x) => x.isSelected == false))
         {
             string products = "";
-            foreach (Product item2 in LocalProducts.Where((Product x) => x.isSelected == true))
+            foreach (Product product in LocalProducts.Where((Product x) => x.isSelected == true))
             {
-                products = products + item2.ID + ";";
+                products = products + product.ID + ";";
             }
 
             products = products.Trim(';');
@@ -473,9 +473,9 @@ public class Sites_API : ISites_API
         if (LocalServices.Any((Service x) => x.isSelected == false))
         {
             string services = "";
-            foreach (Service item3 in LocalServices.Where((Service x) => x.isSelected == true))
+            foreach (Service service in LocalServices.Where((Service x) => x.isSelected == true))
             {
-                services = services + item3.ID + ";";
+                services = services + service.ID + ";";
             }
 
             services = services.Trim(';');
@@ -485,9 +485,9 @@ public class Sites_API : ISites_API
         if (LocalPayments.Any((Payment x) => x.isSelected == false))
         {
             string payments = "";
-            foreach (Payment item4 in LocalPayments.Where((Payment x) => x.isSelected == true))
+            foreach (Payment payment in LocalPayments.Where((Payment x) => x.isSelected == true))
             {
-                payments = payments + item4.ID + ";";
+                payments = payments + payment.ID + ";";
             }
 
             payments = payments.Trim(';');
@@ -521,7 +521,7 @@ public class Sites_API : ISites_API
                 {
                     // never mind
                 }
-                catch (Exception ex8)
+                catch (Exception ex)
                 {
                     // surpress exception
                 }
@@ -529,7 +529,7 @@ public class Sites_API : ISites_API
 
             return calculatedRoute;
         }
-        catch (Exception ex9)
+        catch (Exception ex)
         {
 
         }
@@ -606,8 +606,8 @@ public class Sites_API : ISites_API
                 {
                     // The body is a list of IDs separated by ';' and possibly ending with one, for
                     // example "12;40;" becomes 12 and 40. Empty entries are skipped.
-                    string[] array = idstring.TrimEnd(';').Split(';');
-                    foreach (string value in array)
+                    string[] ids = idstring.TrimEnd(';').Split(';');
+                    foreach (string value in ids)
                     {
                         if (!string.IsNullOrWhiteSpace(value))
                         {
