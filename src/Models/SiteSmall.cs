@@ -48,7 +48,7 @@ namespace TorroRel.Models
         /// <summary>
         /// The logo URL depends only on CompanyID.
         /// </summary>
-        public string LogoPath => $"{Data.Const.Logo_Host}/Images/Companys/{this.CompanyID.ToString()}/logo.png";
+        public string LogoPath => $"{Data.Const.Logo_Host}/Images/Companys/{this.CompanyID}/logo.png";
 
         public bool isOpen { get; set; }
 
@@ -101,17 +101,16 @@ namespace TorroRel.Models
                 {
                     // StringSplitOptions.None keeps empty entries, so text between two adjacent
                     // '#' becomes an entry of its own that must still have four fields.
-                    string[] array = this.HighwayConnectionsString.Trim('#').Split('#', StringSplitOptions.None);
-                    for (int i = 0; i < array.Length; i++)
+                    string[] connections = this.HighwayConnectionsString.Trim('#').Split('#', StringSplitOptions.None);
+                    for (int i = 0; i < connections.Length; i++)
                     {
-                        string[] array2 = array[i].Split(';');
+                        string[] values = connections[i].Split(';');
                         HighwayConnection highwayConnection = new HighwayConnection();
-                        highwayConnection.HighwayNumber = array2[0];
-                        highwayConnection.Distance = array2[1];
-                        highwayConnection.ConnectionNumber = array2[2];
-                        highwayConnection.ConnectionName = array2[3];
-                        HighwayConnection item = highwayConnection;
-                        list.Add(item);
+                        highwayConnection.HighwayNumber = values[0];
+                        highwayConnection.Distance = values[1];
+                        highwayConnection.ConnectionNumber = values[2];
+                        highwayConnection.ConnectionName = values[3];
+                        list.Add(highwayConnection);
                     }
                 }
                 return list;
