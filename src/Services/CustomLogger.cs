@@ -8,9 +8,9 @@ namespace TorroRel.Services;
 internal class CustomLogger : ICustomLogger
 {
 	IAptabaseClient _analytics;
-	public CustomLogger(IAptabaseClient _logger)
+	public CustomLogger(IAptabaseClient analytics)
 	{
-		_analytics = _logger;
+		_analytics = analytics;
 	}
 	public async Task LogBreadcrumb(string msg)
 	{
