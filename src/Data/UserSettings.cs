@@ -48,22 +48,22 @@ public static class UserSettings
             // An empty preference splits into a single empty element, so checking only the first
             // entry is enough to detect "no favourites". A non-numeric entry makes int.Parse
             // throw.
-            var brinkStrings = Preferences.Get("FavouritFuelSites", "").Trim(';').Split(';');
-            if (string.IsNullOrWhiteSpace(brinkStrings[0]))
+            var idStrings = Preferences.Get("FavouritFuelSites", "").Trim(';').Split(';');
+            if (string.IsNullOrWhiteSpace(idStrings[0]))
                 return result;
-            foreach (var s in brinkStrings)
+            foreach (var s in idStrings)
                 result.Add(int.Parse(s));
             return result;
         }
         set
         {
             if (value == null) return;
-            var brinkString = "";
+            var idString = "";
             foreach (var id in value)
-                brinkString = $"{brinkString}{id};";
+                idString = $"{idString}{id};";
             // Stored as IDs joined by ';' with no trailing separator, e.g. [12, 7, 30] becomes
             // "12;7;30". The getter's Trim(';') accepts both forms.
-            Preferences.Set("FavouritFuelSites", brinkString.Trim(';'));
+            Preferences.Set("FavouritFuelSites", idString.Trim(';'));
         }
     }
 
@@ -73,20 +73,20 @@ public static class UserSettings
         get
         {
             var result = new List<int>();
-            var brinkStrings = Preferences.Get("FavouritEmobilitySites", "").Trim(';').Split(';');
-            if (string.IsNullOrWhiteSpace(brinkStrings[0]))
+            var idStrings = Preferences.Get("FavouritEmobilitySites", "").Trim(';').Split(';');
+            if (string.IsNullOrWhiteSpace(idStrings[0]))
                 return result;
-            foreach (var s in brinkStrings)
+            foreach (var s in idStrings)
                 result.Add(int.Parse(s));
             return result;
         }
         set
         {
             if (value == null) return;
-            var brinkString = "";
+            var idString = "";
             foreach (int id in value)
-                brinkString = $"{brinkString}{id};";
-            Preferences.Set("FavouritEmobilitySites", brinkString.Trim(';'));
+                idString = $"{idString}{id};";
+            Preferences.Set("FavouritEmobilitySites", idString.Trim(';'));
         }
     }
 
@@ -98,14 +98,14 @@ public static class UserSettings
             // The key is chosen from IsEmobility on every read, so fuel and charging favourites
             // are kept apart. Switching IsEmobility switches which list is seen, without touching
             // either list.
-            var brinkStrings = Preferences.Get((IsEmobility) ? "FavouritEmobilitySites" : "FavouritFuelSites", "")
+            var idStrings = Preferences.Get((IsEmobility) ? "FavouritEmobilitySites" : "FavouritFuelSites", "")
                 .Trim(';')
                 .Split(';');
 
-            if (string.IsNullOrWhiteSpace(brinkStrings[0]))
+            if (string.IsNullOrWhiteSpace(idStrings[0]))
                 return result;
 
-            foreach (var s in brinkStrings)
+            foreach (var s in idStrings)
                 result.Add(int.Parse(s));
             return result;
         }
@@ -114,10 +114,10 @@ public static class UserSettings
             // A null assignment is ignored and leaves the stored list unchanged. Assigning an
             // empty list stores "", which reads back as an empty list.
             if (value == null) return;
-            var brinkString = "";
+            var idString = "";
             foreach (var id in value)
-                brinkString = $"{brinkString}{id};";
-            Preferences.Set((IsEmobility) ? "FavouritEmobilitySites" : "FavouritFuelSites", brinkString.Trim(';'));
+                idString = $"{idString}{id};";
+            Preferences.Set((IsEmobility) ? "FavouritEmobilitySites" : "FavouritFuelSites", idString.Trim(';'));
         }
     }
 
@@ -209,24 +209,24 @@ public static class UserSettings
         get
         {
             var result = new List<int>();
-            var brinkStrings = Preferences.Get("ErrorStations", "")
+            var idStrings = Preferences.Get("ErrorStations", "")
                 .Trim(';')
                 .Split(';');
 
-            if (string.IsNullOrWhiteSpace(brinkStrings[0]))
+            if (string.IsNullOrWhiteSpace(idStrings[0]))
                 return result;
 
-            foreach (var s in brinkStrings)
+            foreach (var s in idStrings)
                 result.Add(int.Parse(s));
             return result;
         }
         set
         {
             if (value == null) return;
-            var brinkString = "";
+            var idString = "";
             foreach (var id in value)
-                brinkString = $"{brinkString}{id};";
-            Preferences.Set("ErrorStations", brinkString.Trim(';'));
+                idString = $"{idString}{id};";
+            Preferences.Set("ErrorStations", idString.Trim(';'));
         }
     }
 
