@@ -292,7 +292,6 @@ public class PopupController : IPopupController
 
     private async Task PushPopup(Mopups.Pages.PopupPage popup)
     {
-        var type = popup.GetType();
         if (!MopupService.Instance.PopupStack.Any(x => x.GetType() == popup.GetType()))
         {
             await MopupService.Instance.PushAsync(popup);

@@ -122,7 +122,6 @@ namespace TorroRel.Services
        
         public async Task<SiteInformation> GetSiteById(int id)
         {
-            var site = new SiteInformation();
             if (importOngoing) //Get Data from Server
             {
                 return await _sites_API.GetSiteByID(id);
