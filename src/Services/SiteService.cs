@@ -122,7 +122,6 @@ namespace TorroRel.Services
        
         public async Task<SiteInformation> GetSiteById(int id)
         {
-            var site = new SiteInformation();
             if (importOngoing) //Get Data from Server
             {
                 return await _sites_API.GetSiteByID(id);
@@ -250,8 +249,8 @@ namespace TorroRel.Services
                         break;
                     }
 
-                    var test = await _sites_API.GetSitesByIDs(ids);
-                    await _database.InsertOrUpdateSites(test);
+                    var sites = await _sites_API.GetSitesByIDs(ids);
+                    await _database.InsertOrUpdateSites(sites);
                     importedIds = ids;
                 }
             }
