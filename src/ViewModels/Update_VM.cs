@@ -9,14 +9,14 @@ namespace TorroRel.ViewModels
 {
     public partial class  Update_VM : ObservableObject
     {
-        private readonly IPopupController ebd;
+        private readonly IPopupController _popups;
 
         [ObservableProperty]
         ObservableCollection<string> updateNotes;
 
         public Update_VM(IPopupController _popups)
         {
-            ebd = _popups;
+            this._popups = _popups;
         }
 
         #region Commands
@@ -24,7 +24,7 @@ namespace TorroRel.ViewModels
         [RelayCommand]
         async Task Close()
         {
-            await ebd.PopLastPopup();
+            await _popups.PopLastPopup();
         }
 
         [RelayCommand]
@@ -41,7 +41,7 @@ namespace TorroRel.ViewModels
             // The popup is closed only after the launcher call returns.
             await Launcher.OpenAsync(url);
 
-            await ebd.PopLastPopup();
+            await _popups.PopLastPopup();
         }
 
         #endregion
