@@ -25,8 +25,7 @@ public partial class popFirstRun_VM : ObservableObject
         // because loading has not finished.
         UserSettings.FavoriteProduct = ListOfProducts.First(x => x.ID == i);
         // Notify only after the favourite is stored, so listeners read the new value.
-        Action action = popSelectFavoriteProduct_VM.FavoriteChanged;
-        action();
+        popSelectFavoriteProduct_VM.FavoriteChanged();
         await _messageService.PopLastPopup();
     }
 
@@ -42,10 +41,10 @@ public partial class popFirstRun_VM : ObservableObject
     /// </summary>
     private async void FetchData()
     {
-        List<Product> wks = await _database.GetListOfProducts();
+        List<Product> products = await _database.GetListOfProducts();
         ObservableCollection<Product> observableCollection = new ObservableCollection<Product>();
         // Sorted by Order so the popup shows products in their set order.
-        foreach (Product item in wks.OrderBy((Product x) => x.Order))
+        foreach (Product item in products.OrderBy((Product x) => x.Order))
         {
             observableCollection.Add(item);
         }
