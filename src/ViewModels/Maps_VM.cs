@@ -816,8 +816,7 @@ public partial class Maps_VM : ObservableObject
                         }
                     }
 
-                    var customPin = await ConvertSiteToPin(station);
-                    var pin = customPin;
+                    var pin = await ConvertSiteToPin(station);
                     if (Microsoft.Maui.Devices.DeviceInfo.Current.Platform == DevicePlatform.Android)
                         pin.MarkerClicked += OpenStationInformation;
 
@@ -825,7 +824,7 @@ public partial class Maps_VM : ObservableObject
 
                     if (UserSettings.IsEmobility)
                     {
-                        customPin.ImageSource = customPin.EvseStatus switch
+                        pin.ImageSource = pin.EvseStatus switch
                         {
                             "gray" => "epin_gray",
                             "red" => "epin_red",
@@ -852,27 +851,27 @@ public partial class Maps_VM : ObservableObject
             if (UserLocation != null)
             {
                 // The user's own pin has StationID 0, so tapping it opens no station window.
-                var pin1 = new CustomPin()
+                var userPin = new CustomPin()
                 {
                     Location = new Location(UserLocation.Latitude, UserLocation.Longitude),
                     Type = PinType.Place,
                     Label = "Du",
                     ImageSource = "user.png"
                 };
-                CurrentMap.Pins.Add(pin1);
+                CurrentMap.Pins.Add(userPin);
 
                 // The search pin is added only while the search field has text and a user position
                 // is known.
                 if (!String.IsNullOrWhiteSpace(SearchText))
                 {
-                    var pin2 = new CustomPin()
+                    var searchPin = new CustomPin()
                     {
                         Location = new Location(SearchedLocation.Latitude, SearchedLocation.Longitude),
                         Type = PinType.Place,
                         Label = "Target",
                         ImageSource = "target"
                     };
-                    CurrentMap.Pins.Add(pin2);
+                    CurrentMap.Pins.Add(searchPin);
                 }
             }
         }
@@ -882,17 +881,17 @@ public partial class Maps_VM : ObservableObject
         return counter;
     }
 
-    private async Task DrawRoute(CalculatedRoute e)
+    private async Task DrawRoute(CalculatedRoute route)
     {
         try
         {
             // The stored route stations are replaced only when the route has stations; otherwise
             // the previous list stays.
-            if (e.Sites != null && e.Sites.Count > 0)
+            if (route.Sites != null && route.Sites.Count > 0)
             {
-                UserSettings.RouteStations = e.Sites.ToList();
+                UserSettings.RouteStations = route.Sites.ToList();
             }
-            StationsAtRoute = e.Sites?.Count ?? 0;
+            StationsAtRoute = route.Sites?.Count ?? 0;
             NavBarIsVisible = true;
             // Everything on the map is cleared first so pins and lines from the nearby view or an
             // earlier route do not remain.
@@ -903,7 +902,7 @@ public partial class Maps_VM : ObservableObject
             CurrentMap.customPins.Clear();
             CurrentMap.MapElements.Clear();
 
-            CurrentRoute = e;
+            CurrentRoute = route;
 
             CurrentDuration = CurrentRoute.Duration;
             CurrentDistance = CurrentRoute.Distance;
@@ -914,7 +913,7 @@ public partial class Maps_VM : ObservableObject
                 StrokeColor = Colors.CornflowerBlue
             };
 
-            var polyPoints = DecodePolyline.DecodePolylinePoints(e.Polylines).ToList();
+            var polyPoints = DecodePolyline.DecodePolylinePoints(route.Polylines).ToList();
             CurrentMap.Positions.AddRange(polyPoints);
             foreach (var position in polyPoints)
             {
@@ -1027,14 +1026,14 @@ public partial class Maps_VM : ObservableObject
                 await NoPlaceFound();
                 return;
             }
-            var test = locations.FirstOrDefault();
+            var foundLocation = locations.FirstOrDefault();
             // An empty result is reported the same way as a null one.
             if (!locations.Any())
             {
                 await NoPlaceFound();
                 return;
             }
-            SearchedLocation = new(test.Latitude, test.Longitude);
+            SearchedLocation = new(foundLocation.Latitude, foundLocation.Longitude);
 
             CurrentMap.Pins.Clear();
             ClearMap?.Invoke();
