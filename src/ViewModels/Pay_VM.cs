@@ -23,7 +23,7 @@ namespace TorroRel.ViewModels
     {
 
         private int _stationID;
-        private string _TransactionID;
+        private string startAnswer;
         private readonly ITNDPay_API _pay_API;
         private readonly ICard_API _card_API;
         private readonly ICustomLogger _logger;
@@ -543,8 +543,8 @@ namespace TorroRel.ViewModels
                 //Mit PostPay eine bestehende Transaktion mit entsprechenden details 
                 //Als Body übergeben
 
-                var hasPostPayInformation = SelectedStation.pumps.First(x => x.pumpID == SelectedPump.pumpID).transactionDetails;
-                if (hasPostPayInformation is not null)
+                var postPayInformation = SelectedStation.pumps.First(x => x.pumpID == SelectedPump.pumpID).transactionDetails;
+                if (postPayInformation is not null)
                 {
                     var detail = SelectedStation.pumps.First(x => x.pumpID == SelectedPump.pumpID).transactionDetails;
                     var resteInformation = new TransactionRestePostPayBody
@@ -565,16 +565,15 @@ namespace TorroRel.ViewModels
                     transactionRequest.pin = Int32.Parse(GivenPin);
                 }
 
-                string result = await _pay_API.StartTNDpayFuel(transactionRequest);
-                _TransactionID = result;
+                startAnswer = await _pay_API.StartTNDpayFuel(transactionRequest);
                 IsLoading = false;
 
                 // The API returns either a transaction GUID or an error text in the same string.
                 // Anything that does not parse as a Guid is treated as an error message.
-                if (!Guid.TryParse(_TransactionID, out var guid))
+                if (!Guid.TryParse(startAnswer, out var guid))
                 {
                     // Result is not a Guid and hence an error
-                    switch (_TransactionID)
+                    switch (startAnswer)
                     {
                         // These cases compare against exact server strings. If the server wording
                         // changes, the message falls through to the default case.
@@ -593,7 +592,7 @@ namespace TorroRel.ViewModels
                             }));
                             break;
                         default:
-                            await Messages.TransactionFailed(_TransactionID);
+                            await Messages.TransactionFailed(startAnswer);
                             IsCommunicating = false;
                             break;
                     }
@@ -601,7 +600,7 @@ namespace TorroRel.ViewModels
                 else
                 {
                     // Transaction has been succesfull started
-                    TransactionID = _TransactionID;
+                    TransactionID = startAnswer;
                     GivenPin = string.Empty;
                     Microsoft.Maui.ApplicationModel.MainThread.BeginInvokeOnMainThread(new Action(() =>
                     {
@@ -611,7 +610,7 @@ namespace TorroRel.ViewModels
 
                     // Set Settings to track a pending transactions
                     UserSettings.PendingTransaction = true;
-                    UserSettings.PendingTransactionID = _TransactionID;
+                    UserSettings.PendingTransactionID = startAnswer;
                     UserSettings.PendingTransactionCardID = SelectedCard.ID;
 
                     // Polling runs in the background so that StartTNDpayFuel returns while the
@@ -687,8 +686,7 @@ namespace TorroRel.ViewModels
                 }
                 else
                 {
-                    var selectedCard = await _card_API.GetCardByID(UserSettings.DefaultTNDpayCard);
-                    SelectedCard = selectedCard;
+                    SelectedCard = await _card_API.GetCardByID(UserSettings.DefaultTNDpayCard);
                     await GetData();
                 }
 
@@ -710,13 +708,12 @@ namespace TorroRel.ViewModels
                 }
                 else
                 {
-                    ObservableCollection<Card> card = new();
+                    ObservableCollection<Card> cards = new();
                     foreach (var item in cardsFromDB.Where(x => x.isLocked == false))
                     {
-                        var selectedCard = item;
-                        card.Add(selectedCard);
+                        cards.Add(item);
                     }
-                    ListOfCards = card;
+                    ListOfCards = cards;
                     NoCard = false;
                     NoDefaultCard = true;
                     // Returning here leaves IsLoading true while the card list is shown.
@@ -741,7 +738,7 @@ namespace TorroRel.ViewModels
             {
                 // Geolocation is called on the main thread. A missing permission is ignored on
                 // purpose and leads to the no-station state below.
-                var CLocation = await MainThread.InvokeOnMainThreadAsync(async () =>
+                await MainThread.InvokeOnMainThreadAsync(async () =>
                 {
                     var location = await Geolocation.GetLocationAsync();
                     return CurrentLocation = location;
@@ -789,8 +786,7 @@ namespace TorroRel.ViewModels
                     }
                 }
 
-                var view = new SelectStation();
-                CurrentView = view;
+                CurrentView = new SelectStation();
                 IsLoading = false;
                 NoStation = false;
                 NoConnectionToApi = false;
@@ -861,8 +857,7 @@ namespace TorroRel.ViewModels
             // Ist TNDpayIsEnable false, dann wird nur ein Fehler ausgegeben
             if (SelectedCard.TNDpayIsEnable == false)
             {
-                var view = new CardNotValidForTNDpay(TNDpayStatusText);
-                CurrentView = view;
+                CurrentView = new CardNotValidForTNDpay(TNDpayStatusText);
                 IsLoading = false;
                 return false;
             }
