@@ -263,16 +263,16 @@ public partial class popStationInfo_VM : ObservableObject
 	{
 		try
 		{
-			var retVal = await _sites_API.GetSiteByID(siteId);
-			if (retVal == null) return false;
+			var site = await _sites_API.GetSiteByID(siteId);
+			if (site == null) return false;
 
 			IsEmobility = UserSettings.IsEmobility;
-			ShowInformation = !string.IsNullOrWhiteSpace(retVal.Information);
+			ShowInformation = !string.IsNullOrWhiteSpace(site.Information);
 
 			SelectedTabItemIndex = 0;
 
 			// Payment ID 21 sets HasTNDpay.
-			if(retVal.ListOfPayments.Exists(x=>x.ID == 21))
+			if(site.ListOfPayments.Exists(x=>x.ID == 21))
 			{
 				HasTNDpay = true;
 			}
@@ -284,11 +284,11 @@ public partial class popStationInfo_VM : ObservableObject
 			// The placeholder stays unless FetchImage later finds the station image on the server.
 			StationImageLocation = "placeholder.jpg";
 
-			ShowHighwayConnections = !string.IsNullOrWhiteSpace(retVal.HighwayConnectionsString);
+			ShowHighwayConnections = !string.IsNullOrWhiteSpace(site.HighwayConnectionsString);
 			SetResolution();
 
 			// Station must be set before the loaders below, since they all read it.
-			Station = retVal;
+			Station = site;
 			// The news and the data are both loaded before Setup returns; a failure of either ends
 			// in the catch below.
 			await Task.Run(FetchNews);
@@ -559,8 +559,8 @@ public partial class popStationInfo_VM : ObservableObject
 				for (int i = 0; i < TimeArr.Length; i++)
 				{
 					var CurrentArray = TimeArr[i].Split('#');
-					int a = int.Parse(CurrentArray[0]);
-					tempTimes[a] = CurrentArray[1];
+					int day = int.Parse(CurrentArray[0]);
+					tempTimes[day] = CurrentArray[1];
 				}
 
 				var tempObservable = new ObservableCollection<string>();
@@ -595,8 +595,8 @@ public partial class popStationInfo_VM : ObservableObject
 				for (int i = 0; i < TimeArr.Length; i++)
 				{
 					var CurrentArray = TimeArr[i].Split('#');
-					int a = int.Parse(CurrentArray[0]);
-					tempTimes[a] = CurrentArray[1];
+					int day = int.Parse(CurrentArray[0]);
+					tempTimes[day] = CurrentArray[1];
 				}
 
 				var tempObservable = new ObservableCollection<string>();
