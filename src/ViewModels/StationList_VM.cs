@@ -259,10 +259,10 @@ public partial class StationList_VM : ObservableObject
                     // status fields.
                     if (evseStatus != null)
                     {
-                        var allChargingSites = evseStatus.FirstOrDefault(x => x.Id == site.StationID)?.ChargePoints;
-                        if (allChargingSites != null)
+                        var chargePoints = evseStatus.FirstOrDefault(x => x.Id == site.StationID)?.ChargePoints;
+                        if (chargePoints != null)
                         {
-                            site.ChargePoints = allChargingSites;
+                            site.ChargePoints = chargePoints;
                             // Only charge points that offer the user's chosen plug are counted.
                             // With two such points and one of them available, EvseStatus reads "1
                             // / 2".
