@@ -58,7 +58,6 @@ public partial class TransactionList_VM : ObservableObject
 			// A new collection is assigned rather than filling the bound one, so the view rebinds
 			// once instead of on every Add.
 			ListOfTransactions = _transactions;
-			ListOfTransactions = _transactions;
 		}
 		IsBusy = false;
 	}
