@@ -184,7 +184,7 @@ public class CardTabTests(AppFixture app) : IAsyncLifetime
 
         await Verify(vm, "100123", "0042", "1111");
         Assert.Equal(1, UserSettings.WrongPINCounter);
-        Assert.True(Ui(() => vm.ShowPiINisWrongHint));
+        Assert.True(Ui(() => vm.ShowPINisWrongHint));
         Assert.Same(vm, Ui(() => AppFixture.TopPopup<AddCard>().BindingContext));
 
         await Verify(vm, "100123", "42", "4711");

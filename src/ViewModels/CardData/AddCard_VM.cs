@@ -36,7 +36,7 @@ public partial class AddCard_VM : ObservableObject
     [ObservableProperty]
     string lockTime;
     [ObservableProperty]
-    bool showPiINisWrongHint;
+    bool showPINisWrongHint;
     private int addCardRestrictionTime = 10;
 
     public AddCard_VM(ICustomLogger logger, IRepositoryFactory repositoryFactory, IPopupController popups)
@@ -150,7 +150,7 @@ public partial class AddCard_VM : ObservableObject
                 if (UserSettings.WrongPINCounter >= 3)
                 {
                     IsLocked = true;
-                    TimeSpan t = TimeSpan.FromMinutes(10);
+                    TimeSpan t = TimeSpan.FromMinutes(addCardRestrictionTime);
                     t = t.Subtract(DateTime.Now - UserSettings.AddCardLockedSince);
                     LockTime = $"Bitte versuche es in {(int)t.TotalMinutes}:{t.Seconds:00} Minuten erneut";
                 }
@@ -165,8 +165,8 @@ public partial class AddCard_VM : ObservableObject
 
     private async Task FlashPINisWrongHint()
     {
-        ShowPiINisWrongHint = true;
+        ShowPINisWrongHint = true;
         await Task.Delay(2000);
-        ShowPiINisWrongHint = false;
+        ShowPINisWrongHint = false;
     }
 }
