@@ -178,7 +178,7 @@ namespace TorroRel.ViewModels.CardData
         /// Disabling any card falls back to the first card in the list, shown as a selection shows
         /// it. This needs ListOfCards to hold at least one card.
         /// </summary>
-        private void Disable(object arg1, int arg2)
+        private void Disable(object sender, int cardID)
         {
             Select(ListOfCards[0].ID);
         }

@@ -39,9 +39,9 @@ public partial class UserProfile_VM : ObservableObject
 	[RelayCommand]
 	async Task FetchData()
 	{
-		var card = await _database.GetlistOfCards();
+		var cards = await _database.GetlistOfCards();
 		// A null or empty card list both lead to the no-card view.
-		if (card == null || card.Count == 0)
+		if (cards == null || cards.Count == 0)
 			CurrentView = _noCard;
 		else
 			CurrentView = _cardView;
