@@ -112,21 +112,21 @@ namespace TorroRel.ViewModels
             if (value < 5)
                 switch (value)
                 {
-                    case int i when i == 1:
+                    case 1:
                         _ = _logger.TrackEvent("CardPageOpend");
                         ShowCardBadge = "0";
                         onCardTapped?.Invoke();
                         break;
-                    case int i when i == 2:
+                    case 2:
                         _ = _logger.TrackEvent("NewsPageOpened");
                         ShowNewsBadge = "0";
                         onNewsTapped?.Invoke();
                         break;
-                    case int i when i == 3:
+                    case 3:
                         _ = _logger.TrackEvent("SettingsPageOpened");
                         onNewsTapped?.Invoke();
                         break;
-                    case int i when i == 4:
+                    case 4:
                         _ = _logger.TrackEvent("PayPageOpened");
                         onPayTapped?.Invoke();
                         break;
