@@ -62,13 +62,13 @@ public partial class popSelectFavoriteProduct_VM : ObservableObject
     }
 
     [RelayCommand]
-    async Task Select(Product? obj)
+    async Task Select(Product? favorite)
     {
 
         UserSettings.FavoriteProduct = new Product()
         {
-            ID = obj.ID,
-            Name = obj.Name
+            ID = favorite.ID,
+            Name = favorite.Name
         };
 
         List<Product> products = await _database.GetListOfProducts();
@@ -83,9 +83,9 @@ public partial class popSelectFavoriteProduct_VM : ObservableObject
 
         // First throws if the chosen ID is not in the stored list, so the selection must come from
         // the same product table.
-        Product uncheckProduct = products.First(x => x.ID == obj.ID);
+        Product favoriteProduct = products.First(x => x.ID == favorite.ID);
 
-        uncheckProduct.isSelected = true;
+        favoriteProduct.isSelected = true;
 
 
         await _database.UpdateRange(products);

@@ -218,14 +218,14 @@ namespace TorroRel.ViewModels
             }
             ListOfServices = newListOfService;
 
-            var NewListOfService = new ObservableCollection<Service>();
+            var shownServices = new ObservableCollection<Service>();
             // Services with ID 22 or an ID from 31 to 38 are dropped from the list, so they are
             // never shown here and never counted by CheckCounts.
             foreach (var item in ListOfServices.Where(x=>x.ID != 22 && (x.ID < 31 || x.ID > 38)))
             {
-                NewListOfService.Add(item);
+                shownServices.Add(item);
             }
-            ListOfServices = NewListOfService;
+            ListOfServices = shownServices;
 
             var newListOfPayment = new ObservableCollection<Payment>();
             foreach (var item in await _database.GetListOfPayment())
