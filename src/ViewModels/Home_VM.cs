@@ -67,7 +67,7 @@ namespace TorroRel.ViewModels
             Maps_VM.TNDpayStationNearby += delegate { PayIcon = "tndpaylogo"; };
             // The first-launch and rating prompts are deferred until the map reports it has
             // loaded.
-            Maps_VM.onMapIsLoaded += delegate { FetchData(); };
+            Maps_VM.onMapIsLoaded += delegate { ShowStartPrompts(); };
             popSetFilter_VM.onSwitchtoSettings += SwitchToSettings;
             _ = Task.Run(updateChecker.CheckVersion);
             SentrySdk.ConfigureScope(scope =>
@@ -85,7 +85,7 @@ namespace TorroRel.ViewModels
             SelectedIndex = 3;
         }
 
-        private async void FetchData()
+        private async void ShowStartPrompts()
         {
             // On the very first launch only the type prompt can appear; the rating prompt is
             // reached only on later launches.
