@@ -65,9 +65,9 @@ public partial class Settings_VM : ObservableObject
     private async Task SetFavoriteProduct() => await _messageService.GetSelectFavoritProduct();
 
     [RelayCommand]
-    private void ChangeRadius(string obj)
+    private void ChangeRadius(string direction)
     {
-        if (obj == "+")
+        if (direction == "+")
         {
             // Radius is kept between 1 and 10; any argument other than "+" decreases it.
             if (Radius < 10) Radius++;
