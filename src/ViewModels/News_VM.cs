@@ -91,14 +91,14 @@ namespace TorroRel.ViewModels
                 item.isDetailed = false;
             }
             (obj as Models.News).isDetailed = !(obj as Models.News).isDetailed;
-            ObservableCollection<Models.News> collection2 = new ObservableCollection<Models.News>();
+            ObservableCollection<Models.News> copy = new ObservableCollection<Models.News>();
             foreach (var item in ListOfNews)
             {
                 
-                collection2.Add(item);
+                copy.Add(item);
             }
 
-            ListOfNews = collection2;
+            ListOfNews = copy;
         }
 
         public News_VM(ICustomLogger logger, Services.Interfaces.IRepositoryFactory _repositoryFactory, IPopupController messageService)
@@ -136,13 +136,13 @@ namespace TorroRel.ViewModels
                         collection.Add(item);
                     }
 
-                    ObservableCollection<Models.News> collection2 = new ObservableCollection<Models.News>();
+                    ObservableCollection<Models.News> sortedNews = new ObservableCollection<Models.News>();
                     foreach (var item in collection.OrderByDescending(x => x.StartDate))
                     {
-                        collection2.Add(item);
+                        sortedNews.Add(item);
                     }
 
-                    ListOfNews = collection2;
+                    ListOfNews = sortedNews;
 
                     if(ListOfNews.Count == 0)
                     {
