@@ -67,7 +67,7 @@ namespace TorroRel.ViewModels
             Maps_VM.TNDpayStationNearby += delegate { PayIcon = "tndpaylogo"; };
             // The first-launch and rating prompts are deferred until the map reports it has
             // loaded.
-            Maps_VM.onMapIsLoaded += delegate { FetchData(); };
+            Maps_VM.onMapIsLoaded += delegate { ShowStartPrompts(); };
             popSetFilter_VM.onSwitchtoSettings += SwitchToSettings;
             _ = Task.Run(updateChecker.CheckVersion);
             SentrySdk.ConfigureScope(scope =>
@@ -85,7 +85,7 @@ namespace TorroRel.ViewModels
             SelectedIndex = 3;
         }
 
-        private async void FetchData()
+        private async void ShowStartPrompts()
         {
             // On the very first launch only the type prompt can appear; the rating prompt is
             // reached only on later launches.
@@ -112,21 +112,21 @@ namespace TorroRel.ViewModels
             if (value < 5)
                 switch (value)
                 {
-                    case int i when i == 1:
+                    case 1:
                         _ = _logger.TrackEvent("CardPageOpend");
                         ShowCardBadge = "0";
                         onCardTapped?.Invoke();
                         break;
-                    case int i when i == 2:
+                    case 2:
                         _ = _logger.TrackEvent("NewsPageOpened");
                         ShowNewsBadge = "0";
                         onNewsTapped?.Invoke();
                         break;
-                    case int i when i == 3:
+                    case 3:
                         _ = _logger.TrackEvent("SettingsPageOpened");
                         onNewsTapped?.Invoke();
                         break;
-                    case int i when i == 4:
+                    case 4:
                         _ = _logger.TrackEvent("PayPageOpened");
                         onPayTapped?.Invoke();
                         break;
