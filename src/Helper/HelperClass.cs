@@ -130,21 +130,21 @@ namespace TorroRel.Helper
                 return new List<SiteInformation>(); ;
 
             List<SiteInformation> defaultResultWithDistanceToTarget = new List<SiteInformation>();
-            foreach (var obj in defaultResult)
+            foreach (var station in defaultResult)
             {
                 try
                 {
                     // Argument order is latitude pair, then longitude pair, not point by point.
                     // Stations that throw during the calculation are dropped silently.
-                    var distanceToTarget = DistanceCalculator.DistanceCalc(obj.Latitude, location.Latitude, obj.Longitude, location.Longitude);
+                    var distanceToTarget = DistanceCalculator.DistanceCalc(station.Latitude, location.Latitude, station.Longitude, location.Longitude);
 
                     // Only stations within 150 distance units of the search point are kept; the
                     // distance to the user is computed just for those.
                     if (distanceToTarget < 150)
                     {
-                        obj.DistanceToTarget = distanceToTarget;
-                        obj.DistanceToUser = DistanceCalculator.DistanceCalc(obj.Latitude, userLocation.Latitude, obj.Longitude, userLocation.Longitude);
-                        defaultResultWithDistanceToTarget.Add(obj);
+                        station.DistanceToTarget = distanceToTarget;
+                        station.DistanceToUser = DistanceCalculator.DistanceCalc(station.Latitude, userLocation.Latitude, station.Longitude, userLocation.Longitude);
+                        defaultResultWithDistanceToTarget.Add(station);
                     }
                 }
                 catch (Exception) { }
