@@ -165,8 +165,7 @@ namespace TorroRel.Helper
             }
 
             // First throws when the database holds no sites.
-            var nextStation = stationsListWithoutCharge.OrderBy(x => x.DistanceToUser).First();
-            return nextStation;
+            return stationsListWithoutCharge.OrderBy(x => x.DistanceToUser).First();
         }
         public bool isOpen(string shopTimes, string stationTimes)
         {
