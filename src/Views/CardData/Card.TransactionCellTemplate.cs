@@ -7,7 +7,7 @@ namespace TorroRel.Views.CardData {
     
     public partial class Card : ContentView {
         
-        private sealed partial class fi {
+        private sealed partial class TransactionCellTemplate {
             
             internal object LoadDataTemplate() {
                 var ds1 = new Setter();
