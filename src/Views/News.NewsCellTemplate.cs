@@ -11,7 +11,7 @@ public partial class News : ContentView
     /// Every read of this property builds a new DataTemplate, and its factory runs once per cell,
     /// so each cell gets its own views and tap recognizer.
     /// </summary>
-    public DataTemplate LoadDataTemplate => new DataTemplate(() =>
+    public DataTemplate NewsCellTemplate => new DataTemplate(() =>
     {
         var tapGesture = new TapGestureRecognizer();
         tapGesture.Tapped += TapGestureRecognizer_Tapped;
