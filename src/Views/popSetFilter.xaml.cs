@@ -16,8 +16,8 @@ public partial class popSetFilter : PopupPage
 		_vm = vm;
 		InitializeComponent();
         ButtonTemplate.LoadTemplate = CreateFilterItemButton;
-        ImageButtonTemplateWithText.LoadTemplate = new ch().LoadDataTemplate;
-        ImageButtonTemplate.LoadTemplate = LoadDataTemplate().LoadTemplate;
+        ImageButtonTemplateWithText.LoadTemplate = new ServiceTileTemplate().LoadDataTemplate;
+        ImageButtonTemplate.LoadTemplate = LoadPaymentTileTemplate().LoadTemplate;
         BindingContext = _vm;
         Appearing += OnAppearing;
     }

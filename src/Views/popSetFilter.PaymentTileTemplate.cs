@@ -5,7 +5,7 @@ using VerticalOptions = Microsoft.Maui.Controls.LayoutOptions;
 
 namespace TorroRel.Views;
 public partial class popSetFilter : PopupPage {
-    DataTemplate LoadDataTemplate() {
+    DataTemplate LoadPaymentTileTemplate() {
         var factory = new DataTemplate(() => {
             var border = new Border {
                 Padding=5,

@@ -10,7 +10,7 @@ using Microsoft.Maui.Graphics;
 
 public partial class popSetFilter : global::Mopups.Pages.PopupPage {
     
-    private sealed partial class ch {
+    private sealed partial class ServiceTileTemplate {
         
         /// <summary>
         /// Builds one tile for each service item, with the Border as its root. Each call creates
@@ -44,11 +44,11 @@ public partial class popSetFilter : global::Mopups.Pages.PopupPage {
             tapGestureRecognizer.SetBinding(global::Microsoft.Maui.Controls.TapGestureRecognizer.CommandProperty, new global::Microsoft.Maui.Controls.Binding("SelectFilterItemCommand", source: viewModelSource));
             // "." passes the whole service item, not just its name, to the command.
             tapGestureRecognizer.SetBinding(global::Microsoft.Maui.Controls.TapGestureRecognizer.CommandParameterProperty, new global::Microsoft.Maui.Controls.Binding("."));
-            ((global::System.Collections.Generic.ICollection<global::Microsoft.Maui.Controls.IGestureRecognizer>)grid.GestureRecognizers).Add(tapGestureRecognizer);
+            grid.GestureRecognizers.Add(tapGestureRecognizer);
             image.SetBinding(global::Microsoft.Maui.Controls.Image.SourceProperty, new global::Microsoft.Maui.Controls.Binding("IconPath"));
             image.SetValue(global::Microsoft.Maui.Controls.View.HorizontalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.Fill);
             image.SetValue(global::Microsoft.Maui.Controls.View.VerticalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.Fill);
-            ((global::System.Collections.Generic.ICollection<global::Microsoft.Maui.IView>)grid.Children).Add(image);
+            grid.Children.Add(image);
             label.SetValue(global::Microsoft.Maui.Controls.View.MarginProperty, new global::Microsoft.Maui.Thickness(1, 0, 1, 0));
             label.SetBinding(global::Microsoft.Maui.Controls.Label.TextProperty, new global::Microsoft.Maui.Controls.Binding("Name"));
             label.SetValue(global::Microsoft.Maui.Controls.View.HorizontalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.Center);
@@ -57,7 +57,7 @@ public partial class popSetFilter : global::Mopups.Pages.PopupPage {
             label.SetValue(global::Microsoft.Maui.Controls.Grid.RowProperty, 1);
             label.SetValue(global::Microsoft.Maui.Controls.Label.HorizontalTextAlignmentProperty, global::Microsoft.Maui.TextAlignment.Center);
             label.SetValue(global::Microsoft.Maui.Controls.Label.LineBreakModeProperty, global::Microsoft.Maui.LineBreakMode.TailTruncation);
-            ((global::System.Collections.Generic.ICollection<global::Microsoft.Maui.IView>)grid.Children).Add(label);
+            grid.Children.Add(label);
             border.SetValue(global::Microsoft.Maui.Controls.Border.ContentProperty, grid);
             return border;
         }
