@@ -6,12 +6,12 @@ using Mopups.Pages;
 
 public partial class popStationInfo : PopupPage
 {
-    private sealed partial class ct
+    private sealed partial class EmptyTemplate4
     {
         /// <summary>
-        /// Empty constructor; only code inside popStationInfo can create a ct.
+        /// Empty constructor; only code inside popStationInfo can create an EmptyTemplate4.
         /// </summary>
-        public ct()
+        public EmptyTemplate4()
         {
         }
     }

@@ -2,7 +2,7 @@ namespace TorroRel.Views
 {
     public partial class popStationInfo : Mopups.Pages.PopupPage
     {
-        private sealed partial class cw
+        private sealed partial class EmptyTemplate5
         {
         }
     }

@@ -5,12 +5,12 @@ namespace TorroRel.Views;
 
 public partial class popStationInfo : PopupPage
 {
-    private sealed partial class co
+    private sealed partial class EmptyTemplate1
     {
         /// <summary>
         /// Parameterless and empty, so constructing an instance sets no state.
         /// </summary>
-        public co()
+        public EmptyTemplate1()
         {
         }
     }

@@ -8,12 +8,12 @@ namespace TorroRel.Views;
 
 public partial class popStationInfo : PopupPage
 {
-	private sealed partial class cq
+	private sealed partial class EmptyTemplate2
 	{
         /// <summary>
         /// The parameterless constructor does no setup, so every field starts at its default value.
         /// </summary>
-        public cq()
+        public EmptyTemplate2()
         {
         }
 	}

@@ -7,12 +7,12 @@ namespace TorroRel.Views;
 
 public partial class popStationInfo : PopupPage
 {
-    private sealed partial class cr
+    private sealed partial class EmptyTemplate3
     {
         /// <summary>
         /// Parameterless constructor that sets no state of its own.
         /// </summary>
-        public cr()
+        public EmptyTemplate3()
         {
         }
     }
