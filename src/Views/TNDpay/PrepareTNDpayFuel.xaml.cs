@@ -17,7 +17,7 @@ public partial class PrepareTNDpayFuel : ContentView
 
         var selector = (SelectProductTemplateSelector)Resources["SelectProductTemplateSelector"];
         selector.SelectableFuel = new DataTemplate(CreateFuelList);
-        selector.IndoorNoTransaction = selector.IndoorWithTransaction = new DataTemplate(new ek().LoadDataTemplate);
+        selector.IndoorNoTransaction = selector.IndoorWithTransaction = new DataTemplate(new IndoorPayTemplate().LoadDataTemplate);
 
         // Runs on a worker thread so the one-second pause before the pump frame appears does not
         // block construction.

@@ -7,7 +7,7 @@ namespace TorroRel.Views.TNDpay;
 
 	public partial class PrepareTNDpayFuel : Microsoft.Maui.Controls.ContentView
 	{
-		private sealed partial class ek
+		private sealed partial class IndoorPayTemplate
 		{
 			/// <summary>
 			/// Builds the pay view for the selected pump: product and amount with a pay button, or,

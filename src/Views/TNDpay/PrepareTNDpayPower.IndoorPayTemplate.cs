@@ -7,7 +7,7 @@ using TorroRel.ViewModels;
 
 public partial class PrepareTNDpayPower : ContentView
 {
-    private sealed partial class fa
+    private sealed partial class IndoorPayTemplate
     {
         /// <summary>
         /// Builds one row for a pump: a prompt, a product/amount grid and a button. All bindings

@@ -6,12 +6,12 @@ namespace TorroRel.Views.TNDpay;
 
 public partial class PrepareTNDpayFuel : ContentView
 {
-    private sealed partial class ej
+    private sealed partial class EmptyTemplate
     {
         /// <summary>
         /// Explicit parameterless constructor; it sets no state of its own.
         /// </summary>
-        public ej()
+        public EmptyTemplate()
         {
         }
     }

@@ -9,7 +9,7 @@ using Microsoft.Maui.Graphics;
 namespace TorroRel.Views.TNDpay;
 public partial class PrepareTNDpayPower : ContentView
 {
-    sealed partial class ez {
+    sealed partial class EmptyTemplate {
 		
 	}
 }
