@@ -8,7 +8,7 @@ namespace TorroRel.Views.TNDpay;
 public partial class PrepareTNDpayFuel : ContentView
 {
     // {Binding Path=EditFieldCommand, Mode=OneWay, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (IRelayCommand<string> EditFieldCommand, bool XamlAccessLevel) bpm(Pay_VM b)
+    static (IRelayCommand<string> EditFieldCommand, bool Resolved) GetEditFieldCommand(Pay_VM b)
     {
         // Every getter here returns a pair: the value at the end of the binding path and a flag
         // that is true only when each link of the path was non-null. The pair lets the binding
@@ -24,7 +24,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=EditFieldCommand, Mode=OneWay, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bpn(Pay_VM b)
+    static object EditFieldCommandSource(Pay_VM b)
     {
         // This returns the object whose change notifications the binding watches for this path.
         // Here that is the view model itself, because EditFieldCommand sits directly on it.
@@ -32,7 +32,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=IsCommunicating, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (bool IsCommunicating, bool XamlAccessLevel) bpo(Pay_VM b)
+    static (bool IsCommunicating, bool Resolved) GetIsCommunicating(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -43,7 +43,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=IsCommunicating, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bpp(Pay_VM b, bool d)
+    static void SetIsCommunicating(Pay_VM b, bool d)
     {
         // Setters follow the same null rule as getters. If any link of the path is null, the value
         // from the control is dropped silently and nothing is thrown.
@@ -56,15 +56,15 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=IsCommunicating, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bpq(Pay_VM b)
+    static object IsCommunicatingSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=IsCommunicating, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (bool IsCommunicating, bool XamlAccessLevel) bpr(Pay_VM b)
+    static (bool IsCommunicating, bool Resolved) GetIsCommunicating2(Pay_VM b)
     {
-        // Same path and body as bpo. This is a separate accessor for a second binding to
+        // Same path and body as GetIsCommunicating. This is a separate accessor for a second binding to
         // IsCommunicating, so keep both in step if the property changes.
         Pay_VM _0 = b;
         if (b != null)
@@ -75,9 +75,9 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=IsCommunicating, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bps(Pay_VM b, bool d)
+    static void SetIsCommunicating2(Pay_VM b, bool d)
     {
-        // Same as bpp. It serves the second IsCommunicating binding.
+        // Same as SetIsCommunicating. It serves the second IsCommunicating binding.
         Pay_VM _0 = b;
         if (b != null)
         {
@@ -87,13 +87,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=IsCommunicating, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bpt(Pay_VM b)
+    static object IsCommunicating2Source(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=PendingTransaction, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (bool PendingTransaction, bool XamlAccessLevel) bpu(Pay_VM b)
+    static (bool PendingTransaction, bool Resolved) GetPendingTransaction(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -104,7 +104,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=PendingTransaction, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bpv(Pay_VM b, bool d)
+    static void SetPendingTransaction(Pay_VM b, bool d)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -115,15 +115,15 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=PendingTransaction, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bpw(Pay_VM b)
+    static object PendingTransactionSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=PendingTransaction, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (bool PendingTransaction, bool XamlAccessLevel) bpx(Pay_VM b)
+    static (bool PendingTransaction, bool Resolved) GetPendingTransaction2(Pay_VM b)
     {
-        // Same as bpu. It serves a second PendingTransaction binding.
+        // Same as GetPendingTransaction. It serves a second PendingTransaction binding.
         Pay_VM _0 = b;
         if (b != null)
         {
@@ -133,9 +133,9 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=PendingTransaction, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bpy(Pay_VM b, bool d)
+    static void SetPendingTransaction2(Pay_VM b, bool d)
     {
-        // Same as bpv. It writes PendingTransaction back for the second binding.
+        // Same as SetPendingTransaction. It writes PendingTransaction back for the second binding.
         Pay_VM _0 = b;
         if (b != null)
         {
@@ -145,13 +145,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=PendingTransaction, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bpz(Pay_VM b)
+    static object PendingTransaction2Source(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=SelectedStation.LogoPath, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (string LogoPath, bool XamlAccessLevel) bqa(Pay_VM b)
+    static (string LogoPath, bool Resolved) GetSelectedStationLogoPath(Pay_VM b)
     {
         // The path walks Pay_VM, then SelectedStation, then LogoPath. _0 is reused as object for
         // every link and cast back at each step, so the casts must match the declared types of
@@ -171,7 +171,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=SelectedStation.LogoPath, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bqb(Pay_VM b, string d)
+    static void SetSelectedStationLogoPath(Pay_VM b, string d)
     {
         // Writing the logo path changes the selected station object itself, not the view model.
         // With no station selected the write is skipped.
@@ -188,13 +188,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=SelectedStation.LogoPath, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqc(Pay_VM b)
+    static object SelectedStationLogoPathSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=SelectedStation.LogoPath, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqd(Pay_VM b)
+    static object SelectedStationLogoPathStationSource(Pay_VM b)
     {
         // The second link of the path. Changes to the station's own properties are watched through
         // the object returned here. Unlike the getter, this dereferences b with no null check.
@@ -202,7 +202,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=SelectedStation.name, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (string Name, bool XamlAccessLevel) bqe(Pay_VM b)
+    static (string Name, bool Resolved) GetSelectedStationName(Pay_VM b)
     {
         object _0 = b;
         if (b != null)
@@ -219,7 +219,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectedStation.name, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bqf(Pay_VM b, string d)
+    static void SetSelectedStationName(Pay_VM b, string d)
     {
         object _0 = b;
         if (b != null)
@@ -234,20 +234,20 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectedStation.name, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqg(Pay_VM b)
+    static object SelectedStationNameSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=SelectedStation.name, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqh(Pay_VM b)
+    static object SelectedStationNameStationSource(Pay_VM b)
     {
-        // This returns the station for change tracking of its name, in the same way as bqd.
+        // This returns the station for change tracking of its name, in the same way as SelectedStationLogoPathStationSource.
         return b.SelectedStation;
     }
     
     // {Binding Path=SelectedStation.adress.street, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (string Street, bool XamlAccessLevel) bqi(Pay_VM b)
+    static (string Street, bool Resolved) GetSelectedStationAdressStreet(Pay_VM b)
     {
         object _0 = b;
         if (b != null)
@@ -270,7 +270,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=SelectedStation.adress.street, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bqj(Pay_VM b, string d)
+    static void SetSelectedStationAdressStreet(Pay_VM b, string d)
     {
         object _0 = b;
         if (b != null)
@@ -289,19 +289,19 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=SelectedStation.adress.street, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqk(Pay_VM b)
+    static object SelectedStationAdressStreetSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=SelectedStation.adress.street, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bql(Pay_VM b)
+    static object SelectedStationAdressStreetStationSource(Pay_VM b)
     {
         return b.SelectedStation;
     }
 
     // {Binding Path=SelectedStation.adress.street, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqm(Pay_VM b)
+    static object SelectedStationAdressStreetAdressSource(Pay_VM b)
     {
         // The third link. Address fields are watched through the object returned here. It reads
         // SelectedStation.adress with no check on the station.
@@ -309,7 +309,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=SelectedStation.adress.zip, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (int Zip, bool XamlAccessLevel) bqn(Pay_VM b)
+    static (int Zip, bool Resolved) GetSelectedStationAdressZip(Pay_VM b)
     {
         object _0 = b;
         if (b != null)
@@ -317,7 +317,7 @@ public partial class PrepareTNDpayFuel : ContentView
             _0 = ((Pay_VM)_0).SelectedStation;
             if (_0 != null)
             {
-                // The same three-step walk as bqi, ending in the int zip.
+                // The same three-step walk as GetSelectedStationAdressStreet, ending in the int zip.
                 _0 = ((LANTALORStation)_0).adress;
                 if (_0 != null)
                 {
@@ -331,7 +331,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectedStation.adress.zip, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bqo(Pay_VM b, int d)
+    static void SetSelectedStationAdressZip(Pay_VM b, int d)
     {
         object _0 = b;
         if (b != null)
@@ -351,26 +351,26 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectedStation.adress.zip, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqp(Pay_VM b)
+    static object SelectedStationAdressZipSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=SelectedStation.adress.zip, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqq(Pay_VM b)
+    static object SelectedStationAdressZipStationSource(Pay_VM b)
     {
         return b.SelectedStation;
     }
 
     // {Binding Path=SelectedStation.adress.zip, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqr(Pay_VM b)
+    static object SelectedStationAdressZipAdressSource(Pay_VM b)
     {
         // This returns the address so that zip changes are tracked.
         return b.SelectedStation.adress;
     }
 
     // {Binding Path=SelectedStation.adress.city, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (string City, bool XamlAccessLevel) bqs(Pay_VM b)
+    static (string City, bool Resolved) GetSelectedStationAdressCity(Pay_VM b)
     {
         object _0 = b;
         if (b != null)
@@ -390,7 +390,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectedStation.adress.city, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bqt(Pay_VM b, string d)
+    static void SetSelectedStationAdressCity(Pay_VM b, string d)
     {
         object _0 = b;
         if (b != null)
@@ -409,26 +409,26 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectedStation.adress.city, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqu(Pay_VM b)
+    static object SelectedStationAdressCitySource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=SelectedStation.adress.city, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqv(Pay_VM b)
+    static object SelectedStationAdressCityStationSource(Pay_VM b)
     {
         return b.SelectedStation;
     }
 
     // {Binding Path=SelectedStation.adress.city, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqw(Pay_VM b)
+    static object SelectedStationAdressCityAdressSource(Pay_VM b)
     {
         // This returns the address so that city changes are tracked.
         return b.SelectedStation.adress;
     }
 
     // {Binding Path=SelectedStation.distance, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (double Distance, bool XamlAccessLevel) bqx(Pay_VM b)
+    static (double Distance, bool Resolved) GetSelectedStationDistance(Pay_VM b)
     {
         object _0 = b;
         if (b != null)
@@ -446,7 +446,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=SelectedStation.distance, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bqy(Pay_VM b, double d)
+    static void SetSelectedStationDistance(Pay_VM b, double d)
     {
         object _0 = b;
         if (b != null)
@@ -461,21 +461,21 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectedStation.distance, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bqz(Pay_VM b)
+    static object SelectedStationDistanceSource(Pay_VM b)
     {
         return b;
     }
     
     // {Binding Path=SelectedStation.distance, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bra(Pay_VM b)
+    static object SelectedStationDistanceStationSource(Pay_VM b)
     {
         return b.SelectedStation;
     }
     
     // {Binding Path=IsCommunicating, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (bool IsCommunicating, bool XamlAccessLevel) brb(Pay_VM b)
+    static (bool IsCommunicating, bool Resolved) GetIsCommunicating3(Pay_VM b)
     {
-        // This is a fourth IsCommunicating accessor, identical to bpo, for yet another binding on
+        // This is a fourth IsCommunicating accessor, identical to GetIsCommunicating, for yet another binding on
         // this view.
         Pay_VM _0 = b;
         if (b != null)
@@ -486,7 +486,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=IsCommunicating, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void brc(Pay_VM b, bool d)
+    static void SetIsCommunicating3(Pay_VM b, bool d)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -497,13 +497,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=IsCommunicating, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object brd(Pay_VM b)
+    static object IsCommunicating3Source(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=AbortPaymentCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (IAsyncRelayCommand AbortPaymentCommand, bool XamlAccessLevel) bre(Pay_VM b)
+    static (IAsyncRelayCommand AbortPaymentCommand, bool Resolved) GetAbortPaymentCommand(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -516,13 +516,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=AbortPaymentCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object brf(Pay_VM b)
+    static object AbortPaymentCommandSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=SelectedPump.pumpID, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (int PumpID, bool XamlAccessLevel) brg(Pay_VM b)
+    static (int PumpID, bool Resolved) GetSelectedPumpPumpID(Pay_VM b)
     {
         object _0 = b;
         if (b != null)
@@ -539,7 +539,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=SelectedPump.pumpID, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void brh(Pay_VM b, int d)
+    static void SetSelectedPumpPumpID(Pay_VM b, int d)
     {
         object _0 = b;
         if (b != null)
@@ -554,13 +554,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=SelectedPump.pumpID, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bri(Pay_VM b)
+    static object SelectedPumpPumpIDSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=SelectedPump.pumpID, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object brj(Pay_VM b)
+    static object SelectedPumpPumpIDPumpSource(Pay_VM b)
     {
         // This returns the pump so that pumpID changes are tracked. It dereferences b without a
         // null check.
@@ -568,7 +568,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=ListOfPumps, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (ObservableCollection<LANTALORPump> ListOfPumps, bool XamlAccessLevel) brk(Pay_VM b)
+    static (ObservableCollection<LANTALORPump> ListOfPumps, bool Resolved) GetListOfPumps(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -579,7 +579,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=ListOfPumps, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void brl(Pay_VM b, ObservableCollection<LANTALORPump> d)
+    static void SetListOfPumps(Pay_VM b, ObservableCollection<LANTALORPump> d)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -592,12 +592,12 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=ListOfPumps, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object brm(Pay_VM b)
+    static object ListOfPumpsSource(Pay_VM b)
     {
         return b;
     }
     // {Binding Path=SelectedFuel.name, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (string Name, bool XamlAccessLevel) brn(Pay_VM b)
+    static (string Name, bool Resolved) GetSelectedFuelName(Pay_VM b)
     {
         object _0 = b;
         if (b != null)
@@ -614,7 +614,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectedFuel.name, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bro(Pay_VM b, string d)
+    static void SetSelectedFuelName(Pay_VM b, string d)
     {
         object _0 = b;
         if (b != null)
@@ -629,13 +629,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectedFuel.name, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object brp(Pay_VM b)
+    static object SelectedFuelNameSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=SelectedFuel.name, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object brq(Pay_VM b)
+    static object SelectedFuelNameFuelSource(Pay_VM b)
     {
         // This returns the fuel for change tracking of its name. It dereferences b without a null
         // check.
@@ -643,7 +643,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=Mileage, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (string Mileage, bool XamlAccessLevel) brr(Pay_VM b)
+    static (string Mileage, bool Resolved) GetMileage(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -656,7 +656,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=Mileage, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void brs(Pay_VM b, string d)
+    static void SetMileage(Pay_VM b, string d)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -668,15 +668,15 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=Mileage, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object brt(Pay_VM b)
+    static object MileageSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=Mileage, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (string Mileage, bool XamlAccessLevel) bru(Pay_VM b)
+    static (string Mileage, bool Resolved) GetMileage2(Pay_VM b)
     {
-        // Same as brr. It serves a second Mileage binding.
+        // Same as GetMileage. It serves a second Mileage binding.
         Pay_VM _0 = b;
         if (b != null)
         {
@@ -686,9 +686,9 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=Mileage, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void brv(Pay_VM b, string d)
+    static void SetMileage2(Pay_VM b, string d)
     {
-        // Same as brs. It writes Mileage back for the second binding.
+        // Same as SetMileage. It writes Mileage back for the second binding.
         Pay_VM _0 = b;
         if (b != null)
         {
@@ -698,13 +698,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=Mileage, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object brw(Pay_VM b)
+    static object Mileage2Source(Pay_VM b)
     {
         return b;
     }
     
     // {Binding Path=SelectMileageCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (IAsyncRelayCommand SelectMileageCommand, bool XamlAccessLevel) brx(Pay_VM b)
+    static (IAsyncRelayCommand SelectMileageCommand, bool Resolved) GetSelectMileageCommand(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -715,15 +715,15 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectMileageCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bry(Pay_VM b)
+    static object SelectMileageCommandSource(Pay_VM b)
     {
         return b;
     }
     
     // {Binding Path=SelectMileageCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (IAsyncRelayCommand SelectMileageCommand, bool XamlAccessLevel) brz(Pay_VM b)
+    static (IAsyncRelayCommand SelectMileageCommand, bool Resolved) GetSelectMileageCommand2(Pay_VM b)
     {
-        // Same as brx. It serves a second binding to SelectMileageCommand.
+        // Same as GetSelectMileageCommand. It serves a second binding to SelectMileageCommand.
         Pay_VM _0 = b;
         if (b != null)
         {
@@ -733,13 +733,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectMileageCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bsa(Pay_VM b)
+    static object SelectMileageCommand2Source(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=AdditionalInformation, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (string AdditionalInformation, bool XamlAccessLevel) bsb(Pay_VM b)
+    static (string AdditionalInformation, bool Resolved) GetAdditionalInformation(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -750,7 +750,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=AdditionalInformation, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bsc(Pay_VM b, string d)
+    static void SetAdditionalInformation(Pay_VM b, string d)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -762,15 +762,15 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=AdditionalInformation, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bsd(Pay_VM b)
+    static object AdditionalInformationSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=AdditionalInformation, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (string AdditionalInformation, bool XamlAccessLevel) bse(Pay_VM b)
+    static (string AdditionalInformation, bool Resolved) GetAdditionalInformation2(Pay_VM b)
     {
-        // Same as bsb. It serves a second AdditionalInformation binding.
+        // Same as GetAdditionalInformation. It serves a second AdditionalInformation binding.
         Pay_VM _0 = b;
         if (b != null)
         {
@@ -780,7 +780,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=AdditionalInformation, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bsf(Pay_VM b, string d)
+    static void SetAdditionalInformation2(Pay_VM b, string d)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -791,13 +791,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=AdditionalInformation, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bsg(Pay_VM b)
+    static object AdditionalInformation2Source(Pay_VM b)
     {
         return b;
     }
     
     // {Binding Path=GivenPin, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (string GivenPin, bool XamlAccessLevel) bsh(Pay_VM b)
+    static (string GivenPin, bool Resolved) GetGivenPin(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -810,7 +810,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=GivenPin, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bsi(Pay_VM b, string d)
+    static void SetGivenPin(Pay_VM b, string d)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -822,13 +822,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=GivenPin, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bsj(Pay_VM b)
+    static object GivenPinSource(Pay_VM b)
     {
         return b;
     }
     
     // {Binding Path=SelectPinCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (IAsyncRelayCommand SelectPinCommand, bool XamlAccessLevel) bsk(Pay_VM b)
+    static (IAsyncRelayCommand SelectPinCommand, bool Resolved) GetSelectPinCommand(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -839,15 +839,15 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectPinCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bsl(Pay_VM b)
+    static object SelectPinCommandSource(Pay_VM b)
     {
         return b;
     }
     
     // {Binding Path=SelectPinCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (IAsyncRelayCommand SelectPinCommand, bool XamlAccessLevel) bsm(Pay_VM b)
+    static (IAsyncRelayCommand SelectPinCommand, bool Resolved) GetSelectPinCommand2(Pay_VM b)
     {
-        // Same as bsk. It serves a second binding to SelectPinCommand.
+        // Same as GetSelectPinCommand. It serves a second binding to SelectPinCommand.
         Pay_VM _0 = b;
         if (b != null)
         {
@@ -857,15 +857,15 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=SelectPinCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bsn(Pay_VM b)
+    static object SelectPinCommand2Source(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=IsCommunicating, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (bool IsCommunicating, bool XamlAccessLevel) bso(Pay_VM b)
+    static (bool IsCommunicating, bool Resolved) GetIsCommunicating4(Pay_VM b)
     {
-        // This is a fifth IsCommunicating accessor, identical to bpo.
+        // This is a fifth IsCommunicating accessor, identical to GetIsCommunicating.
         Pay_VM _0 = b;
         if (b != null)
         {
@@ -875,7 +875,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=IsCommunicating, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bsp(Pay_VM b, bool d)
+    static void SetIsCommunicating4(Pay_VM b, bool d)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -886,13 +886,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=IsCommunicating, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bsq(Pay_VM b)
+    static object IsCommunicating4Source(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=StartTransactionCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (IAsyncRelayCommand StartTransactionCommand, bool XamlAccessLevel) bsr(Pay_VM b)
+    static (IAsyncRelayCommand StartTransactionCommand, bool Resolved) GetStartTransactionCommand(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -903,13 +903,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=StartTransactionCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bss(Pay_VM b)
+    static object StartTransactionCommandSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=IsPostPay, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (bool IsPostPay, bool XamlAccessLevel) bst(Pay_VM b)
+    static (bool IsPostPay, bool Resolved) GetIsPostPay(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -922,7 +922,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=IsPostPay, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bsu(Pay_VM b, bool d)
+    static void SetIsPostPay(Pay_VM b, bool d)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -933,13 +933,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=IsPostPay, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bsv(Pay_VM b)
+    static object IsPostPaySource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=StatusImage, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (string StatusImage, bool XamlAccessLevel) bsw(Pay_VM b)
+    static (string StatusImage, bool Resolved) GetStatusImage(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -952,7 +952,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=StatusImage, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bsx(Pay_VM b, string d)
+    static void SetStatusImage(Pay_VM b, string d)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -963,13 +963,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=StatusImage, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object bsy(Pay_VM b)
+    static object StatusImageSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=Status, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (string Status, bool XamlAccessLevel) bsz(Pay_VM b)
+    static (string Status, bool Resolved) GetStatus(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -980,7 +980,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=Status, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static void bta(Pay_VM b, string d)
+    static void SetStatus(Pay_VM b, string d)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -993,13 +993,13 @@ public partial class PrepareTNDpayFuel : ContentView
     }
     
     // {Binding Path=Status, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object btb(Pay_VM b)
+    static object StatusSource(Pay_VM b)
     {
         return b;
     }
 
     // {Binding Path=CancelTransactionCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static (IAsyncRelayCommand CancelTransactionCommand, bool XamlAccessLevel) btc(Pay_VM b)
+    static (IAsyncRelayCommand CancelTransactionCommand, bool Resolved) GetCancelTransactionCommand(Pay_VM b)
     {
         Pay_VM _0 = b;
         if (b != null)
@@ -1011,7 +1011,7 @@ public partial class PrepareTNDpayFuel : ContentView
     }
 
     // {Binding Path=CancelTransactionCommand, Source={RelativeSource AncestorType={x:Type viewmodels:Pay_VM}}}
-    static object btd(Pay_VM b)
+    static object CancelTransactionCommandSource(Pay_VM b)
     {
         return b;
     }
