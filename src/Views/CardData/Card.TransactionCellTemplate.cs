@@ -10,64 +10,64 @@ namespace TorroRel.Views.CardData {
         private sealed partial class TransactionCellTemplate {
             
             internal object LoadDataTemplate() {
-                var ds1 = new Setter();
-                var ds2 = new Style(typeof(Label));
-                var l1 = new Label();
-                var l2 = new Label();
-                var r5 = new Span();
-                var r6 = new Span();
-                var r3 = new Span();
-                var fs1 = new FormattedString();
-                var l3 = new Label();
-                var g1 = new Grid();
-                var vc1 = new ViewCell();
+                var textColorSetter = new Setter();
+                var labelStyle = new Style(typeof(Label));
+                var dateLabel = new Label();
+                var stationLabel = new Label();
+                var openSpan = new Span();
+                var totalSpan = new Span();
+                var closeSpan = new Span();
+                var totalText = new FormattedString();
+                var totalLabel = new Label();
+                var grid = new Grid();
+                var cell = new ViewCell();
 
                 // The outer Auto columns fit the date and the total, and the star column takes
                 // what width is left, so only the station name gets squeezed and cut at the tail.
-                g1.ColumnDefinitions = new ColumnDefinitionCollection {
+                grid.ColumnDefinitions = new ColumnDefinitionCollection {
                     new ColumnDefinition(GridLength.Auto),
                     new ColumnDefinition(GridLength.Star),
                     new ColumnDefinition(GridLength.Auto)
                 };
 
-                ds1.Property = Label.TextColorProperty;
-                ds1.Value = Colors.Black;
-                ds2.Setters.Add(ds1);
+                textColorSetter.Property = Label.TextColorProperty;
+                textColorSetter.Value = Colors.Black;
+                labelStyle.Setters.Add(textColorSetter);
                 // This Style has no key, so it applies to every Label inside the grid and turns
                 // all three texts black.
-                g1.Resources.Add(ds2);
+                grid.Resources.Add(labelStyle);
 
                 // Day.month.year with 24-hour time.
-                l1.SetBinding(Label.TextProperty, new Binding(nameof(Transaction.TimeOfTransaction), stringFormat: "{0:dd.MM.yyyy HH:mm}"));
-                l1.Margin = new Thickness(5, 0, 0, 0);
-                Grid.SetColumn(l1, 0);
-                g1.Children.Add(l1);
+                dateLabel.SetBinding(Label.TextProperty, new Binding(nameof(Transaction.TimeOfTransaction), stringFormat: "{0:dd.MM.yyyy HH:mm}"));
+                dateLabel.Margin = new Thickness(5, 0, 0, 0);
+                Grid.SetColumn(dateLabel, 0);
+                grid.Children.Add(dateLabel);
 
-                l2.SetBinding(Label.TextProperty, new Binding(nameof(Transaction.StationName)));
-                Grid.SetColumn(l2, 1);
-                l2.LineBreakMode = LineBreakMode.TailTruncation;
-                g1.Children.Add(l2);
+                stationLabel.SetBinding(Label.TextProperty, new Binding(nameof(Transaction.StationName)));
+                Grid.SetColumn(stationLabel, 1);
+                stationLabel.LineBreakMode = LineBreakMode.TailTruncation;
+                grid.Children.Add(stationLabel);
 
-                Grid.SetColumn(l3, 2);
-                l3.HorizontalTextAlignment = TextAlignment.End;
-                l3.Margin = new Thickness(0, 0, 5, 0);
+                Grid.SetColumn(totalLabel, 2);
+                totalLabel.HorizontalTextAlignment = TextAlignment.End;
+                totalLabel.Margin = new Thickness(0, 0, 5, 0);
 
-                r5.Text = "(";
-                fs1.Spans.Add(r5);
+                openSpan.Text = "(";
+                totalText.Spans.Add(openSpan);
 
                 // Total has no string format, so it shows in its default text form between "(" and
                 // " €)".
-                r6.SetBinding(Span.TextProperty, new Binding(nameof(Transaction.Total)));
-                fs1.Spans.Add(r6);
+                totalSpan.SetBinding(Span.TextProperty, new Binding(nameof(Transaction.Total)));
+                totalText.Spans.Add(totalSpan);
 
-                r3.Text = " €)";
-                fs1.Spans.Add(r3);
+                closeSpan.Text = " €)";
+                totalText.Spans.Add(closeSpan);
 
-                l3.FormattedText = fs1;
-                g1.Children.Add(l3);
+                totalLabel.FormattedText = totalText;
+                grid.Children.Add(totalLabel);
 
-                vc1.View = g1;
-                return vc1;
+                cell.View = grid;
+                return cell;
             }
         }
     }
