@@ -30,7 +30,7 @@ public partial class PrepareTNDpayPower : ContentView
                 return binding;
             }
 
-            var label1 = new Label
+            var questionLabel = new Label
             {
                 Text = "Möchtest Du diesen Vorgang bezahlen?",
                 Margin = new Thickness(20, 10, 20, 0),
@@ -38,24 +38,24 @@ public partial class PrepareTNDpayPower : ContentView
             };
             // With no open amount, the prompt text is swapped for the explanation that paying only
             // works after fuelling, and it gets an even 20 margin.
-            var dataTrigger1 = new DataTrigger(typeof(Label))
+            var noAmountLabelTrigger = new DataTrigger(typeof(Label))
             {
                 Binding = TransactionDetailsBinding(),
                 Value = ""
             };
-            dataTrigger1.Setters.Add(new Setter
+            noAmountLabelTrigger.Setters.Add(new Setter
             {
                 Property = Label.TextProperty,
                 Value = "An dieser Säule ist TNDpay nur NACH dem Tankvorgang möglich. Aktuell ist hier kein Betrag offen."
             });
-            dataTrigger1.Setters.Add(new Setter
+            noAmountLabelTrigger.Setters.Add(new Setter
             {
                 Property = View.MarginProperty,
                 Value = new Thickness(20)
             });
-            label1.Triggers.Add(dataTrigger1);
+            questionLabel.Triggers.Add(noAmountLabelTrigger);
 
-            var grid1 = new Grid
+            var grid = new Grid
             {
                 RowDefinitions =
                 {
@@ -71,103 +71,103 @@ public partial class PrepareTNDpayPower : ContentView
             };
             // Hides the product and amount rows when there is no transaction, so no empty
             // "Produkt:" or "€" is left showing.
-            var dataTrigger2 = new DataTrigger(typeof(Grid))
+            var noAmountGridTrigger = new DataTrigger(typeof(Grid))
             {
                 Binding = TransactionDetailsBinding(),
                 Value = ""
             };
-            dataTrigger2.Setters.Add(new Setter
+            noAmountGridTrigger.Setters.Add(new Setter
             {
                 Property = VisualElement.IsVisibleProperty,
                 Value = false
             });
-            grid1.Triggers.Add(dataTrigger2);
+            grid.Triggers.Add(noAmountGridTrigger);
 
-            var label2 = new Label
+            var productCaptionLabel = new Label
             {
                 Text = "Produkt: ",
                 HorizontalOptions = LayoutOptions.End
             };
-            grid1.Children.Add(label2);
+            grid.Children.Add(productCaptionLabel);
 
-            var label3 = new Label
+            var productLabel = new Label
             {
                 HorizontalOptions = LayoutOptions.Start
             };
-            Grid.SetColumn(label3, 1);
-            label3.SetBinding(Label.TextProperty, PayBinding("SelectedPump.transactionDetails.goodsGroupClearText"));
-            grid1.Children.Add(label3);
+            Grid.SetColumn(productLabel, 1);
+            productLabel.SetBinding(Label.TextProperty, PayBinding("SelectedPump.transactionDetails.goodsGroupClearText"));
+            grid.Children.Add(productLabel);
 
-            var label4 = new Label
+            var amountCaptionLabel = new Label
             {
                 Margin = new Thickness(0, -10, 0, 0),
                 Text = "Betrag: ",
                 HorizontalOptions = LayoutOptions.End
             };
-            Grid.SetRow(label4, 1);
-            grid1.Children.Add(label4);
+            Grid.SetRow(amountCaptionLabel, 1);
+            grid.Children.Add(amountCaptionLabel);
 
-            var label5 = new Label
+            var amountLabel = new Label
             {
                 Margin = new Thickness(0, -10, 0, 0),
                 HorizontalOptions = LayoutOptions.Start
             };
-            Grid.SetRow(label5, 1);
-            Grid.SetColumn(label5, 1);
-            var span1 = new Span();
-            span1.SetBinding(Span.TextProperty, PayBinding("SelectedPump.transactionDetails.amount"));
-            var span2 = new Span { Text = "€" };
-            var formattedString1 = new FormattedString();
-            formattedString1.Spans.Add(span1);
-            formattedString1.Spans.Add(span2);
-            label5.FormattedText = formattedString1;
-            grid1.Children.Add(label5);
+            Grid.SetRow(amountLabel, 1);
+            Grid.SetColumn(amountLabel, 1);
+            var amountSpan = new Span();
+            amountSpan.SetBinding(Span.TextProperty, PayBinding("SelectedPump.transactionDetails.amount"));
+            var euroSpan = new Span { Text = "€" };
+            var formattedString = new FormattedString();
+            formattedString.Spans.Add(amountSpan);
+            formattedString.Spans.Add(euroSpan);
+            amountLabel.FormattedText = formattedString;
+            grid.Children.Add(amountLabel);
 
-            var button1 = new Button
+            var button = new Button
             {
                 Margin = new Thickness(0, -10, 0, 0),
                 Text = "JETZT BEZAHLEN",
                 HeightRequest = 30,
                 Padding = new Thickness(-5)
             };
-            button1.SetBinding(Button.CommandProperty, PayBinding("SelectFuelCommand"));
+            button.SetBinding(Button.CommandProperty, PayBinding("SelectFuelCommand"));
             // The goods group code is passed so the pay command knows which product is being paid.
-            button1.SetBinding(Button.CommandParameterProperty, PayBinding("SelectedPump.transactionDetails.goodsGroupCode"));
+            button.SetBinding(Button.CommandParameterProperty, PayBinding("SelectedPump.transactionDetails.goodsGroupCode"));
             // With no open amount, the trigger swaps the command, its parameter and the caption
             // together, so the button reloads the selected station instead of paying. When details
             // arrive, the trigger deactivates and the pay bindings set above take effect again.
-            var dataTrigger3 = new DataTrigger(typeof(Button))
+            var noAmountButtonTrigger = new DataTrigger(typeof(Button))
             {
                 Binding = TransactionDetailsBinding(),
                 Value = ""
             };
             // The setter values are Binding objects, so they are applied as live bindings rather
             // than fixed values.
-            dataTrigger3.Setters.Add(new Setter
+            noAmountButtonTrigger.Setters.Add(new Setter
             {
                 Property = Button.CommandProperty,
                 Value = PayBinding("SelectStationCommand")
             });
-            dataTrigger3.Setters.Add(new Setter
+            noAmountButtonTrigger.Setters.Add(new Setter
             {
                 Property = Button.CommandParameterProperty,
                 Value = PayBinding("SelectedStation.stationID")
             });
-            dataTrigger3.Setters.Add(new Setter
+            noAmountButtonTrigger.Setters.Add(new Setter
             {
                 Property = Button.TextProperty,
                 Value = "AKTUALISIEREN"
             });
-            button1.Triggers.Add(dataTrigger3);
+            button.Triggers.Add(noAmountButtonTrigger);
 
-            var stackLayout1 = new StackLayout
+            var stackLayout = new StackLayout
             {
                 VerticalOptions = LayoutOptions.Start
             };
-            stackLayout1.Children.Add(label1);
-            stackLayout1.Children.Add(grid1);
-            stackLayout1.Children.Add(button1);
-            return stackLayout1;
+            stackLayout.Children.Add(questionLabel);
+            stackLayout.Children.Add(grid);
+            stackLayout.Children.Add(button);
+            return stackLayout;
         }
     }
 }
