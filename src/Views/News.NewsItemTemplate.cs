@@ -65,7 +65,7 @@ public partial class News : ContentView
                   BackgroundColor = Colors.White
             };
 
-                var child0 = new Grid
+                var headerGrid = new Grid
                 {
                     ColumnDefinitions = new ColumnDefinitionCollection
                    {
@@ -73,28 +73,28 @@ public partial class News : ContentView
                        new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) },
                    },
                 };
-                Grid.SetRow(child0, 0);
+                Grid.SetRow(headerGrid, 0);
 
-                    var child0label = new Label
+                    var headerLabel = new Label
                     {
                         Style = (Style)Application.Current.Resources["NewsHeader"]
                 };
 
-                var child1border = new Border
+                var imageBorder = new Border
                 {
                     Stroke = Brush.LightGray,
                     Margin = new Thickness(-1, 0, -1, 0),
                     BackgroundColor = Colors.Transparent,
                 };
 
-                var child2 = new Grid
+                var imageGrid = new Grid
                 {
                     HorizontalOptions = LayoutOptions.Fill,
                     MaximumHeightRequest = 200 ,
                 };
-                Grid.SetRow(child2, 0);
+                Grid.SetRow(imageGrid, 0);
 
-                var child21 = new Image
+                var backdropImage = new Image
                 {
                     Aspect = Aspect.AspectFill,
                     VerticalOptions = LayoutOptions.Fill,
@@ -102,26 +102,26 @@ public partial class News : ContentView
                 };
                 // Both images bind to the same ImagePath. This one fills the area and is cut to
                 // fit, at 0.2 opacity, as a backdrop.
-                child21.SetBinding(Image.SourceProperty,
+                backdropImage.SetBinding(Image.SourceProperty,
                     new Binding
                     {
                         Path = "ImagePath"
                     });
 
-                var child22 = new Image
+                var image = new Image
                 {
                     VerticalOptions = LayoutOptions.Center,
                     Aspect = Aspect.AspectFit,
                     Margin = new Thickness(1)
                 }; ;
                 // This one keeps the whole picture inside the area and sits over the backdrop.
-                child22.SetBinding(Image.SourceProperty,
+                image.SetBinding(Image.SourceProperty,
                     new Binding
                     {
                         Path = "ImagePath"
                     });
 
-                var child3 = new Grid
+                var bodyGrid = new Grid
                 {
                     RowDefinitions = new RowDefinitionCollection
                    {
@@ -130,7 +130,7 @@ public partial class News : ContentView
                    },
                     VerticalOptions = LayoutOptions.Center,
                 };
-                Grid.SetRow(child3, 1);
+                Grid.SetRow(bodyGrid, 1);
 
                     var NewsText = new Label
                    {
@@ -144,17 +144,17 @@ public partial class News : ContentView
                     Style = (Style)Application.Current.Resources["NewsTarget"]
                 };
 
-                var child4 = new Button
+                var stationButton = new Button
                 {
                     Text = "zur Tankstelle",
                     Margin = 10,
                 };
-                child4.SetBinding(Button.CommandProperty, new Binding("OpenStationCommand", source: mainView));
-                Grid.SetRow(child4, 3);
+                stationButton.SetBinding(Button.CommandProperty, new Binding("OpenStationCommand", source: mainView));
+                Grid.SetRow(stationButton, 3);
 
                 // Items whose NewsType equals "0" hide the station button. All other items show
                 // it.
-                child4.Triggers.Add(
+                stationButton.Triggers.Add(
                         new DataTrigger(typeof(Button))
                     {
                         Binding = new Binding("NewsType"),
@@ -164,18 +164,18 @@ public partial class News : ContentView
                  );
 
 
-                child0.Children.Add(child0label);
-                gridMain.Children.Add(child0);
-                child2.Children.Add(child1border);
-                child2.Children.Add(child21);
+                headerGrid.Children.Add(headerLabel);
+                gridMain.Children.Add(headerGrid);
+                imageGrid.Children.Add(imageBorder);
+                imageGrid.Children.Add(backdropImage);
                 // Grid children added later draw on top, so the frame comes first, then the dimmed
                 // background image, then the picture over it.
-                child2.Children.Add(child22);
-                child3.Children.Add(child2);
-                child3.Children.Add(NewsText);
-                gridMain.Children.Add(child3);
+                imageGrid.Children.Add(image);
+                bodyGrid.Children.Add(imageGrid);
+                bodyGrid.Children.Add(NewsText);
+                gridMain.Children.Add(bodyGrid);
                 gridMain.Children.Add(NewsTarget);
-                gridMain.Children.Add(child4);
+                gridMain.Children.Add(stationButton);
                 border.Content = gridMain;
                 root.Children.Add(border);
                 // The layout is wrapped in a ViewCell, as cell-based lists need.
