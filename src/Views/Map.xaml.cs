@@ -91,9 +91,9 @@ public partial class Map : ContentView
     }
 
     /// <summary>
-    /// This handler fires on gaining focus, yet it raises onSearchFocusLost.
+    /// This handler fires on losing focus and raises onSearchFocusLost.
     /// </summary>
-    private void SearchEntry_Focused(object sender, Microsoft.Maui.Controls.FocusEventArgs e)
+    private void SearchEntry_Unfocused(object sender, Microsoft.Maui.Controls.FocusEventArgs e)
     {
         onSearchFocusLost?.Invoke();
     }
