@@ -61,7 +61,7 @@ public partial class PrepareTNDpayFuel : ContentView
     {
         // Assumes every added child is a Layout; any other element type yields null and throws on
         // the IsVisible assignment.
-        VisualElement visualElement = (VisualElement)(e.Element as Layout)!;
+        VisualElement visualElement = (e.Element as Layout)!;
         visualElement.IsVisible = true;
         visualElement.FadeTo(1, 500);
     }
