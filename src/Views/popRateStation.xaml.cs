@@ -17,8 +17,8 @@ public partial class popRateStation : PopupPage
         BindingContext = _vm;
 	}
 
-	public void Setup(int stationI)
+	public void Setup(int stationId)
 	{
-		_vm.Setup(stationI);
+		_vm.Setup(stationId);
 	}
 }
