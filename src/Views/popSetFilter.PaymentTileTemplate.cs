@@ -1,12 +1,11 @@
 using Mopups.Pages;
 using TorroRel.Models;
 using TorroRel.ViewModels;
-using VerticalOptions = Microsoft.Maui.Controls.LayoutOptions;
 
 namespace TorroRel.Views;
 public partial class popSetFilter : PopupPage {
     DataTemplate LoadPaymentTileTemplate() {
-        var factory = new DataTemplate(() => {
+        return new DataTemplate(() => {
             var border = new Border {
                 Padding=5,
                 Stroke=Brush.LightGray,
@@ -32,14 +31,12 @@ public partial class popSetFilter : PopupPage {
 
             var image = new Image();
             image.SetBinding(Image.SourceProperty, new Binding("IconPath"));
-            // The alias makes LayoutOptions read as VerticalOptions, so both axes fill the tile.
-            image.HorizontalOptions = image.VerticalOptions = VerticalOptions.Fill;
+            // Both axes fill the tile.
+            image.HorizontalOptions = image.VerticalOptions = LayoutOptions.Fill;
             image.Margin = 2;
 
             border.Content = image;
             return border;
         });
-
-        return factory;
     }
 }
